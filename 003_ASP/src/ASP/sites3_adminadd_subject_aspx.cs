@@ -1,0 +1,115 @@
+namespace ASP {
+	using System;
+	using System.CodeDom.Compiler;
+	using System.Web;
+	using System.Web.Caching;
+	using System.Web.Compilation;
+	using System.Web.Configuration;
+	using System.Web.Security;
+	using System.Web.SessionState;
+	using System.Web.UI;
+	using System.Web.UI.HtmlControls;
+	using System.Web.UI.WebControls;
+	using System.Web.UI.WebControls.WebParts;
+	using System.Web.Handlers;
+	using System.Web.Profile;
+	using System.Web.Services;
+	using System.Web.Services.Protocols;
+	using System.Xml.Serialization;
+
+		[System.Runtime.CompilerServices.CompilerGlobalScopeAttribute()]
+	public class sites3_adminadd_subject_aspx : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState, System.Web.IHttpHandler {
+		
+				private static bool @__initialized;
+		
+				private static object @__stringResource;
+		
+				private static object @__fileDependencies;
+		
+				[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		public sites3_adminadd_subject_aspx() {
+						string[] dependencies;
+			this.AppRelativeVirtualPath = "~/Sites3/adminAdd_Subject.aspx";
+			if ((ASP.sites3_adminadd_subject_aspx.@__initialized == false)) {
+				ASP.sites3_adminadd_subject_aspx.@__stringResource = this.ReadStringResource();
+				dependencies = new string [1];
+				dependencies[0] = "~/Sites3/adminAdd_Subject.aspx";
+				ASP.sites3_adminadd_subject_aspx.@__fileDependencies = this.GetWrappedFileDependencies(dependencies);
+				ASP.sites3_adminadd_subject_aspx.@__initialized = true;
+			}
+			this.Server.ScriptTimeout = 30000000;
+		}
+		
+		protected System.Web.Profile.DefaultProfile Profile {
+			get {
+				return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
+			}
+		}
+		
+		protected override bool SupportAutoEvents {
+			get {
+				return false;
+			}
+		}
+		
+		protected global_asax ApplicationInstance {
+			get {
+				return ((global_asax)(this.Context.ApplicationInstance));
+			}
+		}
+		
+				[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		private void @__BuildControlTree(ASP.sites3_adminadd_subject_aspx @__ctrl) {
+			this.InitializeCulture();
+			@__ctrl.SetRenderMethodDelegate(new System.Web.UI.RenderMethod(this.@__Render__control1));
+		}
+		
+		private void @__Render__control1(System.Web.UI.HtmlTextWriter @__w, System.Web.UI.Control parameterContainer) {
+			@__w.Write("<!DOCTYPE html><html><head>");
+
+    @__w.Write(Jaldelor.JaldeloriTest.PageHeaders());
+
+			@__w.Write("</head><body>");
+
+    if (Jaldelor.JaldeloriTest.cfg_hasLicence != "1")
+    {
+        Response.Write(Jaldelor.JaldeloriTest.licence());
+        Response.Write("</body></html>");
+        Response.End();
+    }
+    if (Session["lecturer_id"] == "")
+        Response.Redirect("sto.aspx");
+    if (Session["usage_right"] == "")
+        Response.Redirect("sto.aspx");
+
+    string[] cd;
+    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+    if (DateTime.Today.CompareTo(new DateTime(int.Parse(cd[0]), int.Parse(cd[1]) + 1, int.Parse(cd[2]))) != 0)
+    {
+        Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
+        Response.End();
+    }
+
+			this.WriteUTF8ResourceString(@__w, 962, 6122, false);
+
+}
+
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		protected override void FrameworkInitialize() {
+			base.FrameworkInitialize();
+			this.SetStringResourcePointer(ASP.sites3_adminadd_subject_aspx.@__stringResource, 0);
+			@__BuildControlTree(this);
+			this.AddWrappedFileDependencies(ASP.sites3_adminadd_subject_aspx.@__fileDependencies);
+		}
+		
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		public override int GetTypeHashCode() {
+			return -1252864441;
+		}
+		
+				[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		public override void ProcessRequest(System.Web.HttpContext context) {
+			base.ProcessRequest(context);
+		}
+	}
+}
