@@ -48,9 +48,9 @@ namespace ASP {
             }
         }
         
-        protected global_asax ApplicationInstance {
+        protected global::Jaldelor.Global ApplicationInstance {
             get {
-                return ((global_asax)(this.Context.ApplicationInstance));
+                return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
             }
         }
         
@@ -286,9 +286,9 @@ namespace ASP {
             }
         }
         
-        protected global_asax ApplicationInstance {
+        protected global::Jaldelor.Global ApplicationInstance {
             get {
-                return ((global_asax)(this.Context.ApplicationInstance));
+                return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
             }
         }
         
@@ -493,9 +493,9 @@ namespace ASP {
             }
         }
         
-        protected global_asax ApplicationInstance {
+        protected global::Jaldelor.Global ApplicationInstance {
             get {
-                return ((global_asax)(this.Context.ApplicationInstance));
+                return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
             }
         }
         
@@ -594,9 +594,9 @@ namespace ASP {
             }
         }
         
-        protected global_asax ApplicationInstance {
+        protected global::Jaldelor.Global ApplicationInstance {
             get {
-                return ((global_asax)(this.Context.ApplicationInstance));
+                return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
             }
         }
         

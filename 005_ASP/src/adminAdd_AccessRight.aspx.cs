@@ -25,9 +25,9 @@ private static object __stringResource;
 
 private static object __fileDependencies;
 
-protected global_asax ApplicationInstance {
+protected global::Jaldelor.Global ApplicationInstance {
     get {
-        return ((global_asax)(this.Context.ApplicationInstance));
+        return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
     }
 }
 

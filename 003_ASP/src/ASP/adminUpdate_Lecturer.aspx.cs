@@ -42,9 +42,9 @@ namespace ASP {
             }
         }
         
-        protected global::ASP.global_asax ApplicationInstance {
+        protected global::Jaldelor.Global ApplicationInstance {
             get {
-                return ((global::ASP.global_asax)(this.Context.ApplicationInstance));
+                return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
             }
         }
         

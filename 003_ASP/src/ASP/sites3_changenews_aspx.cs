@@ -52,9 +52,9 @@ namespace ASP {
 			}
 		}
 		
-		protected global_asax ApplicationInstance {
+		protected global::Jaldelor.Global ApplicationInstance {
 			get {
-				return ((global_asax)(this.Context.ApplicationInstance));
+				return ((global::Jaldelor.Global)(this.Context.ApplicationInstance));
 			}
 		}
 		
