@@ -1,0 +1,81 @@
+using Xunit;
+
+namespace Site.Tests
+{
+    /// <summary>Job 1: the site starts, the licence check stays in force, and the missing sign-in sends to sto.aspx.</summary>
+    [Collection("site")]
+    public class StartTests
+    {
+        readonly SiteHost site;
+        public StartTests(SiteHost site) { this.site = site; }
+
+        [Fact]
+        public void UnlicensedPagesShowTheLicenceTextAndTheAdminMenuSendsToNoLicence()
+        {
+            site.SetLicence("0");
+            try
+            {
+                var browser = new Browser(site);
+                Assert.Contains(Jaldelor.JaldeloriTest.licence(), browser.Get("testmonitor/keypromt.aspx").Body);
+                Assert.Contains(Jaldelor.JaldeloriTest.licence(), browser.Get("Sites3/Menu4TQTList.aspx?pSubjectID=1").Body);
+                var menu = browser.Get("Sites3/adminMenu.aspx");
+                Assert.Equal(302, menu.Status);
+                Assert.EndsWith("/Sites3/nolicence.aspx", menu.Location);
+            }
+            finally { site.SetLicence("1"); }
+        }
+
+        [Fact]
+        public void WithoutSignInTheSessionStartDefaultsSendToSto()
+        {
+            var reply = new Browser(site, false).Get("Sites3/Menu4TQTList.aspx?pSubjectID=1");
+            Assert.Equal(302, reply.Status);
+            Assert.EndsWith("/Sites3/sto.aspx", reply.Location);
+        }
+    }
+
+    /// <summary>Jobs 2, 3 and 24: the template menus and the admin menu, with the checks every page makes.</summary>
+    [Collection("site")]
+    public class MenuTests
+    {
+        readonly SiteHost site;
+        public MenuTests(SiteHost site) { this.site = site; }
+
+        [Fact]
+        public void TemplateMenuHasBackAndCreateButtonsForTheSubject()
+        {
+            var body = new Browser(site).Get("Sites3/Menu4TQTList.aspx?pSubjectID=7").Body;
+            Assert.Contains("onClick=\"javascript:goBack(7);\"", body);
+            Assert.Contains("onClick=\"javascript:createTQTemplate(7);\"", body);
+            Assert.Contains("Menu4TQTCreate.aspx?pSubjectID=", body);
+        }
+
+        [Fact]
+        public void TemplateViewNamesTheTemplateInItsEvaluateScript()
+        {
+            var body = new Browser(site).Get("Sites3/Menu4TQShow.aspx?pSubjectID=7&tq_id=42&tq_used=0").Body;
+            Assert.Contains("&EvalPurpose=1&tq_id=42", body);
+        }
+
+        [Fact]
+        public void BadNumbersAndAnotherClientDateAreRefused()
+        {
+            var browser = new Browser(site);
+            Assert.Contains("Yêu cầu không hợp lệ.", browser.Get("Sites3/Menu4TQTList.aspx?pSubjectID=x").Body);
+            Assert.Contains("Yêu cầu không hợp lệ.", browser.Get("Sites3/Menu4TQShow.aspx?pSubjectID=7&tq_id=1").Body);
+            browser.ClientDate = "2001/0/1";
+            var body = browser.Get("Sites3/Menu4TQTList.aspx?pSubjectID=7").Body;
+            Assert.Contains("Ngày trên máy khách khác ngày trên máy chủ.", body);
+            Assert.DoesNotContain("createTQTemplate(7)", body);
+        }
+
+        [Fact]
+        public void AdminMenuShowsTheOfficeLogo()
+        {
+            var reply = new Browser(site).Get("Sites3/adminMenu.aspx");
+            Assert.Equal(200, reply.Status);
+            Assert.Contains("<img src=\"/logos/logo.png\"/>", reply.Body);
+            Assert.Contains("javascript:punishmentMgr();", reply.Body);
+        }
+    }
+}
