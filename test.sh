@@ -2,7 +2,7 @@
 # Builds every part and runs all tests (xunit on Mono through dotnet test), closing with "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")"
-dotnet test Exam.slnx -nologo 2>&1 | tee run-tests.log
+{ dotnet build Exam.slnx -nologo -v quiet && dotnet test Exam.slnx -nologo --no-build; } 2>&1 | tee run-tests.log
 status=${PIPESTATUS[0]}
 summary=$(grep -E "^(Passed|Failed)! " run-tests.log | tail -1)
 passed=$(echo "$summary" | sed -nE 's/.*Passed: +([0-9]+).*/\1/p')
