@@ -62,11 +62,6 @@ namespace Site.Tests
                 Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
-        public Reply Process(string method, string url, string body, string contentType, string cookies, Dictionary<string, string> session)
-        {
-            return proxy.Process(method, url, body == null ? null : Encoding.UTF8.GetBytes(body), contentType, cookies, session);
-        }
-
         public Reply Process(string method, string url, byte[] body, string contentType, string cookies, Dictionary<string, string> session)
         {
             return proxy.Process(method, url, body, contentType, cookies, session);
