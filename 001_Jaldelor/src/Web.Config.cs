@@ -490,7 +490,7 @@ namespace Jaldelor
             int b = n % 10;
             n = n / 10;
             string result = "";
-            if (n > 0)
+            if (n > 0 || (!lessAThoudsand && number > 0))
             {
                 result = result + wordADigit(n) + " trăm ";
             }
@@ -498,7 +498,7 @@ namespace Jaldelor
             {
                 if (a > 0)
                 {
-                    if (n > 0)
+                    if (result != "")
                         result += " lẻ ";
                     result += wordADigit(a);
                 }

@@ -25,6 +25,12 @@ namespace Site.Tests
             Assert.Equal(" hai mươi mốt", JaldeloriTest.wordANumber(21));
             Assert.Equal("một trăm  lẻ năm", JaldeloriTest.wordANumber(105));
             Assert.Equal("Một triệu, hai trăm  ba mươi tư nghìn, năm trăm  mười lăm", JaldeloriTest.wordANumber(1234515));
+            // A group after the leading one reads its empty hundreds and "lẻ".
+            Assert.Equal("Một nghìn, không trăm  lẻ năm", JaldeloriTest.wordANumber(1005));
+            Assert.Equal("Một nghìn, không trăm  mười lăm", JaldeloriTest.wordANumber(1015));
+            Assert.Equal("Hai triệu, không trăm  lẻ năm", JaldeloriTest.wordANumber(2000005));
+            Assert.Equal("Một nghìn", JaldeloriTest.wordANumber(1000));
+            Assert.Equal("Ba triệu", JaldeloriTest.wordANumber(3000000));
         }
 
         [Fact]
