@@ -103,6 +103,7 @@ namespace Jaldelor
             catch
             {
                 trans.Rollback();
+                retVal = 0;
             }
             return retVal;
         }
@@ -226,7 +227,7 @@ namespace Jaldelor
                 else break;
             }
             result_short = result_short.Replace("&nbsp;", "").Trim().ToLower();
-            if((result_short=="-") || (result_short=="[video]") || ((result_short.Length>0)&(result_short[0]=='{')&(result_short[result_short.Length-1]=='}')))
+            if((result_short=="-") || (result_short=="[video]") || ((result_short.Length>0)&&(result_short[0]=='{')&&(result_short[result_short.Length-1]=='}')))
                 result = result_short;
             
             return result;
