@@ -15,7 +15,7 @@ public partial class _Default : System.Web.UI.Page
         }
 
         // check if logged in    
-        if ((Session["lecturer_id"] as string == "") && (Session["usage_right"] as string == ""))
+        if ((Convert.ToString(Session["lecturer_id"]) == "") && (Convert.ToString(Session["usage_right"]) == ""))
         {
             Response.Redirect(@"..\sites3\sto.aspx");
         }

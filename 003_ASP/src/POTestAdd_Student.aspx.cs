@@ -37,9 +37,9 @@ public partial class sites3_potestadd_student_aspx : System.Web.UI.Page
             Response.Redirect("sto.aspx");
         }
 
-        // A missing clientDate cookie makes this line throw, and a value without three parts
-        // throws below. There is no graceful rejection for either case.
-        string[] clientDate = Regex.Split(Request.Cookies["clientDate"].Value, "/");
+        // A missing clientDate cookie is read as "1/0/1" (1 January of year 1), which the check
+        // below refuses; a value without three parts throws below.
+        string[] clientDate = Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
         DateTime today = DateTime.Today;
         // The cookie is read as year/month/day with a zero-based month, so 1 is added. For example
         // "2024/0/15" becomes 15 January 2024. Any other day than the server's current day ends
@@ -141,7 +141,7 @@ public partial class sites3_potestadd_student_aspx : System.Web.UI.Page
             writer.Write("\" \r\n\t\t\t\t\tvalue=\"");
             writer.Write(table.Rows[row]["std_id"]);
             writer.Write("\" onclick=\"javascript:CheckOne();\" /></td>\r\n        <td>");
-            writer.Write(table.Rows[row]["std_username"]);
+            writer.Write(codec.Encode(table.Rows[row]["std_username"].ToString()));
             writer.Write("</td>\r\n        <td>");
             writer.Write(codec.Encode(table.Rows[row]["std_lastName"].ToString()));
             writer.Write("&nbsp;");

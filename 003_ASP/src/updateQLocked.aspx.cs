@@ -27,7 +27,7 @@ public partial class sites3_updateqlocked_aspx : System.Web.UI.Page
             Response.Redirect("sto.aspx");
         }
 
-        string[] clientDate = Regex.Split(Request.Cookies["clientDate"].Value, "/");
+        string[] clientDate = Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
         DateTime today = DateTime.Today;
         if (today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1]) + 1, int.Parse(clientDate[2]))) != 0)
         {

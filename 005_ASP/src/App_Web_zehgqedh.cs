@@ -74,10 +74,10 @@ namespace ASP {
 				Response.End();
 			}
 			
-			if(Session["lecturer_id"] == "") {
+			if(Convert.ToString(Session["lecturer_id"]) == "") {
 				Response.Redirect("sto.aspx");
 			}
-            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
 					    Response.End();
@@ -392,7 +392,7 @@ namespace ASP {
             __w.Write(" ");
             __w.Write(codec.Encode(Tester.Rows[0]["std_firstname"].ToString()));
             __w.Write(" &nbsp;&nbsp;&nbsp;&nbsp;&nbsp;  Mã số: ");
-            __w.Write(Tester.Rows[0]["std_username"]);
+            __w.Write(codec.Encode(Tester.Rows[0]["std_username"].ToString()));
             __w.Write("\r\n   <br /><br />\r\n   <table>\r\n        <tr>\r\n            <td>Hình thức:&nbsp;</td>\r" +
                         "\n            <td><select class=\"form-control\" id=\"punishment_id\">\r\n    " +
                         "            <option value=\"0\">Không</option>\r\n                ");
@@ -410,7 +410,7 @@ namespace ASP {
                         "         <td style=\"padding-top:5px;\">Lý do:</td>\r\n            <td style=\"p" +
                         "adding-top:5px;\"><textarea id=\"punishment_reason\" class=\"form-control\" cols=" +
                         "\"45\" rows=\"5\">");
-            __w.Write(Tester.Rows[0]["punishment_reason"]);
+            __w.Write(codec.Encode(Tester.Rows[0]["punishment_reason"].ToString()));
             this.WriteUTF8ResourceString(__w, 59116, 305, false);
             
             Punishments.Clear();
@@ -511,10 +511,10 @@ namespace ASP {
 				Response.End();
 			}
 			
-			if(Session["lecturer_id"].ToString() == "") {
+			if(Convert.ToString(Session["lecturer_id"]) == "") {
 				Response.Redirect("sto.aspx");
 			}
-            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");
 					    Response.End();
@@ -617,11 +617,11 @@ namespace ASP {
 				Response.End();
 			}
 			
-			if(Session["lecturer_id"].ToString() == "") {
+			if(Convert.ToString(Session["lecturer_id"]) == "") {
 				Response.Redirect("sto.aspx");
 			}
 			
-			String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+			String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
 					    Response.End();
@@ -655,11 +655,13 @@ namespace ASP {
 			
 			String errorText = "";
 			if(Request.QueryString.Get("reject") != null && Request.QueryString.Get("reject") != "") {
+				db.CloseConn();
 				Response.Redirect("ReqFormatGroup.aspx?pSubjectID=" + Request.QueryString.Get("pSubjectID"));
 			}
 			if(Request.QueryString.Get("agree") != null && Request.QueryString.Get("agree") != "") {
 				if(Request.QueryString.Get("chapterName") != null && Request.QueryString.Get("chapterName") != "") {
-            		Response.Redirect("ReqFormatGroup.aspx?pSubjectID=" + Request.QueryString.Get("pSubjectID") + "&chapterName=" + Request.QueryString.Get("chapterName") + "&pAction=RENAME_CHAPTER2&pGocID=" + Request.QueryString.Get("pGocID"));
+					db.CloseConn();
+            		Response.Redirect("ReqFormatGroup.aspx?pSubjectID=" + Request.QueryString.Get("pSubjectID") + "&chapterName=" + System.Web.HttpUtility.UrlEncode(Request.QueryString.Get("chapterName")) + "&pAction=RENAME_CHAPTER2&pGocID=" + Request.QueryString.Get("pGocID"));
 						return;
 				} else { 
 					errorText = "INVALID_CHAPTERNAME";
@@ -673,6 +675,12 @@ namespace ASP {
             __w.Write("</b>\r\n\t\t</td>\r\n\t</tr>\r\n</table>\r\n<br/>\r\n");
 			}
 			rs = db.OpenRS("select * from ReqFormatGroup where rfg_id = " + Request.QueryString.Get("pGocID"));
+			if(rs.Rows.Count == 0) {
+				rs.Dispose();
+				db.CloseConn();
+				Response.Write("Yêu cầu không hợp lệ.</body></html>");
+				Response.End();
+			}
 			
             __w.Write("\t\t\t\t\t\t\r\n\t<form name=\"form1\">\r\n\t\t<input type=\"hidden\" name=\"pSubjectID\"" +
                         " value=\"");
@@ -681,7 +689,7 @@ namespace ASP {
             __w.Write(Request.QueryString.Get("pGocID"));
             __w.Write("\" />\r\n\t\t<table>\r\n\t\t\t<tr><td><br />\r\n\t\t\t\t\tĐổi tên khối thi  &nbsp;&nbsp;<input type=\"text\" " +
                         "name=\"chapterName\" size=\"70\" value=\"");
-            __w.Write(rs.Rows[0]["rfg_title"]);
+            __w.Write(new Owasp.Esapi.Codecs.HtmlCodec().Encode(rs.Rows[0]["rfg_title"].ToString()));
             this.WriteUTF8ResourceString(__w, 88835, 265, false);
             
             rs.Clear();

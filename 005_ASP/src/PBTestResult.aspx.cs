@@ -113,7 +113,7 @@ if (Convert.ToString(Session["usage_right"]) == "") {
     Response.Redirect("sto.aspx");
 }
 
-string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"].Value, "/");
+string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 DateTime current_date = DateTime.Today;
 DateTime session_date =  new DateTime(int.Parse(session_language[0]),(int.Parse(session_language[1])+1),int.Parse(session_language[2]));
 if (current_date.CompareTo(session_date) != 0) {
@@ -160,7 +160,12 @@ myRS.Dispose();
 
 aQuery = "Select * From PaperBasedTest Where pbt_id= " + pbt_id;
 myRS = myDB.OpenRS(aQuery);
-// This assumes the test row exists; Rows[0] throws when pbt_id matches nothing.
+// A pbt_id that matches no test is refused.
+if (myRS.Rows.Count == 0) {
+    myDB.CloseConn();
+    Response.Write("Yêu cầu không hợp lệ.</body></html>");
+    Response.End();
+}
 int pbt_NOR = int.Parse(myRS.Rows[0]["pbt_NOR"].ToString());
 string pbt_description = codec.Encode(myRS.Rows[0]["pbt_description"].ToString());
 string pbt_date = Jaldelor.JaldeloriTest.DateToString(myRS.Rows[0]["pbt_date"].ToString());

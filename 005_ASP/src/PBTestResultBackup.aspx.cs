@@ -107,7 +107,7 @@ if (Convert.ToString(Session["usage_right"]) == "") {
 // The clientDate cookie is "year/month/day" with a zero-based month, so 1 is added below. For
 // example "y/0/d" is read as January. The page is refused when the client's date differs from the
 // server's.
-string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"].Value, "/");
+string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 DateTime current_date = DateTime.Today;
 DateTime session_date =  new DateTime(int.Parse(session_language[0]),(int.Parse(session_language[1])+1),int.Parse(session_language[2]));
 if (current_date.CompareTo(session_date) != 0) {
@@ -139,21 +139,21 @@ myRS = myDB.OpenRS(aQuery);
             for (int n = 0; n < myRS.Rows.Count; n++) {
 
              // One UPDATE statement per candidate row, keyed by pbt_id and std_id, ending with
-             // ";\n". Every value is written inside single quotes as its raw string form, and a DB
-             // null becomes ''.
+             // ";\n". Every value is written inside single quotes as its string form (the quotes in
+             // text values doubled), and a DB null becomes ''.
              Response.Write (@"UPDATE PBT_Tester SET  pb_TQID = '"+
 myRS.Rows[n]["pb_TQID"].ToString() +@"', answerOfTester = '"+
-myRS.Rows[n]["answerOfTester"].ToString() +@"', orgMark = '"+
+JaldeloriTest.DB_SafeInput(myRS.Rows[n]["answerOfTester"].ToString()) +@"', orgMark = '"+
 myRS.Rows[n]["orgMark"].ToString() +@"', maxMark = '"+
 myRS.Rows[n]["maxMark"].ToString() +@"', time_left = '"+
 myRS.Rows[n]["time_left"].ToString() +@"', test_time = '"+
 myRS.Rows[n]["test_time"].ToString() +@"', forbidden = '"+
 myRS.Rows[n]["forbidden"].ToString() +@"', punishment_id = '"+
 myRS.Rows[n]["punishment_id"].ToString() +@"', punishment_reason = '"+
-myRS.Rows[n]["punishment_reason"].ToString() +@"', test_part_id = '"+
+JaldeloriTest.DB_SafeInput(myRS.Rows[n]["punishment_reason"].ToString()) +@"', test_part_id = '"+
 myRS.Rows[n]["test_part_id"].ToString() +@"', test_part_time_left = '"+
 myRS.Rows[n]["test_part_time_left"].ToString() +@"', client_ip = '"+
-myRS.Rows[n]["client_ip"].ToString() +@"', last_save = '"+
+JaldeloriTest.DB_SafeInput(myRS.Rows[n]["client_ip"].ToString()) +@"', last_save = '"+
 myRS.Rows[n]["last_save"].ToString() +@"', n_login = '"+
 myRS.Rows[n]["n_login"].ToString() +@"', result_printed = '"+
 myRS.Rows[n]["result_printed"].ToString() +@"' WHERE pbt_id = '"+

@@ -68,12 +68,12 @@ if (Jaldelor.JaldeloriTest.cfg_hasLicence != "1") {
 }
 
             
-             if(Session["lecturer_id"]=="") { Response.Redirect("sto.aspx"); } 
+             if(Convert.ToString(Session["lecturer_id"])=="") { Response.Redirect("sto.aspx"); } 
             
-             if(Session["usage_right"]=="") { Response.Redirect("sto.aspx"); } 
+             if(Convert.ToString(Session["usage_right"])=="") { Response.Redirect("sto.aspx"); } 
             
       
-string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 DateTime ddd = new DateTime(int.Parse(tDate[0]), int.Parse(tDate[1]) + 1, int.Parse(tDate[2])); DateTime now = System.DateTime.Today; 
 
             

@@ -67,10 +67,10 @@ if (Jaldelor.JaldeloriTest.cfg_hasLicence != "1" || Jaldelor.JaldeloriTest.cfg_t
 }
 
             
-             if(Session["std_id"]=="") { Response.Redirect("sto.aspx"); } 
+             if(Convert.ToString(Session["std_id"])=="") { Response.Redirect("sto.aspx"); } 
             
       
-string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 int iTmp;
 Jaldelor.DBCommon db;
 DataTable rs;

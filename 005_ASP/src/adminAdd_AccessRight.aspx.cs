@@ -106,7 +106,7 @@ if (Convert.ToString(Session["usage_right"]) == "") {
     Response.Redirect("sto.aspx");
 }
 
-string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"].Value, "/");
+string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 DateTime current_date = DateTime.Today;
 DateTime session_date =  new DateTime(int.Parse(session_language[0]),(int.Parse(session_language[1])+1),int.Parse(session_language[2]));
 if (current_date.CompareTo(session_date) != 0) {
@@ -131,7 +131,12 @@ string aSubject;
 string aQuery;
 aQuery ="Select subj_name From Subject where subj_id ='" + jubj_id + @"'";
 myRS = myDB.OpenRS(aQuery);
-// This assumes the subject exists; Rows[0] throws when nothing matches.
+// A jubj_id that matches no subject is refused.
+if (myRS.Rows.Count == 0) {
+    myDB.CloseConn();
+    Response.Write("Yêu cầu không hợp lệ.</body></html>");
+    Response.End();
+}
 aSubject=myRS.Rows[0]["subj_name"].ToString();
 myRS.Clear();
 myRS.Dispose();
@@ -153,6 +158,7 @@ __w.Write("</h4>\r\n\t");
 	// A count of zero shows a message and a back button instead of the table and the submit
 	// script.
 	if (nol == 0) {
+    myDB.CloseConn();
 
 __w.Write("\r\n\t\t<p>Không còn cán bộ nào chưa có quyền sử dụng môn này! </p>\r\n\t\t<p><input type=\"button\" name=\"Button2\"   value=\"Quay lại\" onclick=\"history.go(-1);\"  class=\"btn\" />\r\n\t   </p>\r\n    ");
 

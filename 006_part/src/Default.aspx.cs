@@ -16,7 +16,7 @@ public partial class _Default : System.Web.UI.Page
             Response.Write(Jaldelor.JaldeloriTest.licence());
             Response.End();
         }
-        if (Session["lecturer_id"] == "" && Session["usage_right"] == "")
+        if (Convert.ToString(Session["lecturer_id"]) == "" && Convert.ToString(Session["usage_right"]) == "")
         {
             Response.Redirect("..\\sites3\\sto.aspx");
         }

@@ -161,11 +161,11 @@ namespace Site.Tests
         [Fact]
         public void Job14_RenameReqFormatAgreesOrRejects()
         {
-            site.Sql("insert into AccessRight(subj_id, lecturer_id, update_question_format) values (1401, 1, 1); insert into ReqFormat(rf_id, rf_title) values (1410, N'Trắc nghiệm')");
+            site.Sql("insert into AccessRight(subj_id, lecturer_id, update_question_format) values (1401, 1, 1); insert into ReqFormat(rf_id, rf_title) values (1410, N'Trắc nghiệm \"<b>1</b>\"')");
             var browser = new Browser(site);
-            Assert.Contains("name=\"chapterName\" size=\"70\" value=\"Trắc nghiệm\"", browser.Get("Sites3/RenameReqFormat.aspx?pSubjectID=1401&pGocID=1410").Body);
-            AssertRedirect(browser.Get("Sites3/RenameReqFormat.aspx?pSubjectID=1401&pGocID=1410&chapterName=Essay&agree=OK"),
-                "ReqFormatList.aspx?pSubjectID=1401&chapterName=Essay&pAction=RENAME_CHAPTER2&pGocID=1410");
+            Assert.Contains("name=\"chapterName\" size=\"70\" value=\"Trắc nghiệm &quot;&lt;b&gt;1&lt;/b&gt;&quot;\"", browser.Get("Sites3/RenameReqFormat.aspx?pSubjectID=1401&pGocID=1410").Body);
+            AssertRedirect(browser.Get("Sites3/RenameReqFormat.aspx?pSubjectID=1401&pGocID=1410&chapterName=Essay%20%26%20more&agree=OK"),
+                "ReqFormatList.aspx?pSubjectID=1401&chapterName=Essay+%26+more&pAction=RENAME_CHAPTER2&pGocID=1410");
             AssertRedirect(browser.Get("Sites3/RenameReqFormat.aspx?pSubjectID=1401&pGocID=1410&chapterName=Essay&reject=1"), "ReqFormatList.aspx?pSubjectID=1401");
         }
 
@@ -189,12 +189,12 @@ namespace Site.Tests
         public void Job17_BackupWritesAnUpdatePerCandidate()
         {
             site.Sql("insert into PBT_Tester(pbt_id, std_id, pb_TQID, answerOfTester, orgMark, maxMark, time_left, forbidden, n_login, client_ip) values (1701, 1711, 1720, 'ABCD', 7.5, 10, 0, 0, 2, '10.0.0.5');"
-                + "insert into PBT_Tester(pbt_id, std_id) values (1701, 1712); insert into PBT_Tester(pbt_id, std_id, orgMark) values (1702, 1711, 1)");
+                + "insert into PBT_Tester(pbt_id, std_id, punishment_reason) values (1701, 1712, N'Nói ''to'''); insert into PBT_Tester(pbt_id, std_id, orgMark) values (1702, 1711, 1)");
             var browser = new Browser(site);
             Assert.Equal("UPDATE PBT_Tester SET  pb_TQID = '1720', answerOfTester = 'ABCD', orgMark = '7.5', maxMark = '10', time_left = '0', test_time = '', forbidden = '0', "
                 + "punishment_id = '', punishment_reason = '', test_part_id = '', test_part_time_left = '', client_ip = '10.0.0.5', last_save = '', n_login = '2', result_printed = '' WHERE pbt_id = '1701' and std_id = '1711';\n"
                 + "UPDATE PBT_Tester SET  pb_TQID = '', answerOfTester = '', orgMark = '', maxMark = '', time_left = '', test_time = '', forbidden = '', "
-                + "punishment_id = '', punishment_reason = '', test_part_id = '', test_part_time_left = '', client_ip = '', last_save = '', n_login = '', result_printed = '' WHERE pbt_id = '1701' and std_id = '1712';\n",
+                + "punishment_id = '', punishment_reason = 'Nói ''to''', test_part_id = '', test_part_time_left = '', client_ip = '', last_save = '', n_login = '', result_printed = '' WHERE pbt_id = '1701' and std_id = '1712';\n",
                 browser.Get("Sites3/PBTestResultBackup.aspx?pbt_id=1701").Body);
             Assert.Equal(Refused, browser.Get("Sites3/PBTestResultBackup.aspx?pbt_id=1701'--").Body);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -122,7 +123,7 @@ namespace Site.Tests
 
         public Reply Send(string method, string url, byte[] body, string contentType)
         {
-            string cookies = "clientDate=" + ClientDate + (sessionCookie == null ? "" : "; " + sessionCookie);
+            string cookies = string.Join("; ", new[] { ClientDate == null ? null : "clientDate=" + ClientDate, sessionCookie }.Where(c => c != null));
             Reply reply = site.Process(method, url, body, contentType, cookies, Session);
             if (reply.SessionCookie != null) sessionCookie = reply.SessionCookie;
             return reply;

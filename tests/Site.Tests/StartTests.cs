@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Xunit;
 
 namespace Site.Tests
@@ -31,6 +33,26 @@ namespace Site.Tests
             var reply = new Browser(site, false).Get("Sites3/Menu4TQTList.aspx?pSubjectID=1");
             Assert.Equal(302, reply.Status);
             Assert.EndsWith("/Sites3/sto.aspx", reply.Location);
+        }
+
+        [Fact]
+        public void AClearedSessionSendsToSto()
+        {
+            var browser = new Browser(site);
+            browser.Session = new Dictionary<string, string> { { "lecturer_id", null }, { "usage_right", null }, { "std_id", null } };
+            foreach (string page in new[] { "Sites3/Menu4TQTList.aspx?pSubjectID=1", "Sites3/Menu4TQShow.aspx?pSubjectID=1&tq_id=1&tq_used=0",
+                "Sites3/POTestAll_Student.aspx?Option=Add&pbt_id=1901&idMaSV=1902", "Sites3/QGroupProperty.aspx", "Sites3/WareHouseQAnswerEditor.aspx",
+                "Sites3/TQGroupList.aspx?pSubjectID=1", "Sites3/DoRenameTQGroup.aspx?tqgTitle=x&pSubjectID=1&tqg_id=1", "Sites3/ShowTQ.aspx?tqg_id=1&pSubjectID=1",
+                "Sites3/RenameReqFormat.aspx?pSubjectID=1&pGocID=1", "Sites3/RenameReqFormatGroup.aspx?pSubjectID=1&pGocID=1", "Sites3/editRefText2.aspx",
+                "Sites3/POTestRoomSettingsUpdate.aspx?p=1&r=1&m=1&v=x", "Sites3/SaveTextAnswer.aspx?pbt_id=1&question_sn=1&question_id=1&tq_id=1&pb_TQID=1&ta_textAnswer=x",
+                "Sites3/changeNews.aspx", "Sites3/adminMenu.aspx", "Sites3/adminUpdate_Lecturer.aspx", "Sites3/adminAdd_Subject.aspx",
+                "CreateFolder/Default.aspx?du=1&curdir=files/cleared", "UploadPage/Default.aspx?du=1&curdir=files/cleared" })
+            {
+                var reply = browser.Get(page);
+                Assert.True(reply.Status == 302 && reply.Location.EndsWith("/sites3/sto.aspx", StringComparison.OrdinalIgnoreCase), page);
+            }
+            Assert.Equal("0", site.Scalar("select count(*) from PBT_Tester where pbt_id = 1901"));
+            Assert.False(System.IO.Directory.Exists(System.IO.Path.Combine(site.Root, "files", "cleared")));
         }
     }
 
@@ -67,6 +89,10 @@ namespace Site.Tests
             var body = browser.Get("Sites3/Menu4TQTList.aspx?pSubjectID=7").Body;
             Assert.Contains("Ngày trên máy khách khác ngày trên máy chủ.", body);
             Assert.DoesNotContain("createTQTemplate(7)", body);
+            // A browser that sends no date is refused the same way.
+            browser.ClientDate = null;
+            Assert.Contains("Ngày trên máy khách khác ngày trên máy chủ.", browser.Get("Sites3/Menu4TQTList.aspx?pSubjectID=7").Body);
+            Assert.Contains("Ngày trên máy khách khác ngày trên máy chủ.", browser.Get("Sites3/WareHouseQAnswerEditor.aspx").Body);
         }
 
         [Fact]

@@ -106,7 +106,7 @@ namespace Site.Tests
         public void Job05_AddCandidatesListsTheSiteGroupsAndNewStudentsAndTheFormAddsThem()
         {
             site.Sql(@"insert into Class values (701, N'Nhóm 701', 0, 'HN'), (702, N'Nhóm 702', 1, 'HN'), (703, N'Nhóm 703', 0, 'HCM'), (704, N'Nhóm 704', null, 'HN');
-                insert into Student values (701, 'sv701', N'An', N'Lê', '', 1, '', 701), (702, 'sv702', N'Bình', N'Phạm', '', 0, '', 701),
+                insert into Student values (701, 'sv701<b>', N'An', N'Lê', '', 1, '', 701), (702, 'sv702', N'Bình', N'Phạm', '', 0, '', 701),
                     (703, 'sv703', N'Chi', N'Đỗ', '', 0, '', 701), (704, 'sv704', N'Dũng', N'Vũ', '', 1, '', 703);
                 insert into PaperBasedTest (pbt_id, subj_id, pbt_NOR, pbt_year, pbt_semester, pbt_ELChanged) values (701, 701, 2, 2024, 1, 0);
                 insert into PBT_Tester (pbt_id, std_id) values (701, 703);");
@@ -118,6 +118,7 @@ namespace Site.Tests
             Assert.Contains("<option value=\"704\">Nhóm 704</option>", body);
             Assert.DoesNotContain("Nhóm 702", body);
             Assert.DoesNotContain("Nhóm 703", body);
+            Assert.Contains("<td>sv701&lt;b&gt;</td>", body);
             var boxes = Boxes(body);
             Assert.Equal(new[] { "701", "702" }, boxes);
             Assert.Equal(6, Regex.Matches(body, "<th>").Count);
@@ -190,9 +191,9 @@ namespace Site.Tests
             };
             Func<string> columns = () => Col("select question_solution, question_mix1, question_mix2, question_mix3 from Question where question_id = 721");
 
-            var first = send(body, "Q721#####Q722#####Q723#####QX", "b#####Bài giải#####A#####C");
-            Assert.Contains("Q721 B\nQ722 Bài giải\n</textarea>", first);
-            Assert.Contains("<textarea cols=\"100\" rows=\"10\" id=\"questionlist\">Q723 A\nQX C\n</textarea>", first);
+            var first = send(body, "Q721#####Q722#####Q723#####<i>QX", "b#####Bài giải#####A#####C");
+            Assert.Contains("Q721 B\nQ722 " + HttpUtility.HtmlEncode("Bài giải") + "\n</textarea>", first);
+            Assert.Contains("<textarea cols=\"100\" rows=\"10\" id=\"questionlist\">Q723 A\n&lt;i&gt;QX C\n</textarea>", first);
             Assert.Contains("không tồn tại, hoặc không ở kho này, hoặc đã bị khóa", first);
             Assert.Equal("m1 sa m2 m3", columns());
             Assert.Equal("B,Bài giải", Col("select question_solution from QuestionSolution where question_id in (721, 722) order by question_id"));
@@ -238,7 +239,7 @@ namespace Site.Tests
             Assert.Contains("Một bộ đề thi đã được xóa", browser.Get("Sites3/TQGroupList.aspx?pSubjectID=731&note=TQ_DELETED").Body);
             Assert.Contains("Một bộ đề thi đã được thêm", browser.Get("Sites3/TQGroupList.aspx?pSubjectID=731&note=TQ_ADDED").Body);
 
-            browser.Session["create_tq"] = "0";
+            browser.Session["create_tq"] = null;
             body = browser.Get("Sites3/TQGroupList.aspx?pSubjectID=731").Body;
             Whole(body);
             Assert.Contains("<a href=\"javascript:void(0);\">Bộ &amp; mới</a>", body);
@@ -277,21 +278,21 @@ namespace Site.Tests
         [Fact]
         public void Job15_RenameFormatGroupShowsTheTitleRefusesAnEmptyNameAndSendsTheNewOne()
         {
-            site.Sql("insert into AccessRight values (761, 1, 1), (762, 1, 0); insert into ReqFormatGroup values (761, N'Khối 761');");
+            site.Sql("insert into AccessRight values (761, 1, 1), (762, 1, 0); insert into ReqFormatGroup values (761, N'Khối \"761\"');");
             var browser = new Browser(site);
             var body = browser.Get("Sites3/RenameReqFormatGroup.aspx?pSubjectID=761&pGocID=761").Body;
             Whole(body);
             string formTag;
             var fields = Form(body, "name=\"form1\"", out formTag, "agree");
             Assert.Equal(new[] { "pSubjectID", "pGocID", "chapterName", "agree" }, fields.Keys);
-            Assert.Equal("Khối 761", fields["chapterName"]);
+            Assert.Equal("Khối \"761\"", fields["chapterName"]);
             fields["chapterName"] = "";
             body = browser.Get("Sites3/RenameReqFormatGroup.aspx?" + Query(fields)).Body;
             Whole(body);
             Assert.Contains("Tên nhóm phải khác trống", body);
-            fields["chapterName"] = "KhoiMoi";
+            fields["chapterName"] = "Khoi & Moi";
             var reply = browser.Get("Sites3/RenameReqFormatGroup.aspx?" + Query(fields));
-            Assert.EndsWith("/Sites3/ReqFormatGroup.aspx?pSubjectID=761&chapterName=KhoiMoi&pAction=RENAME_CHAPTER2&pGocID=761", reply.Location);
+            Assert.EndsWith("/Sites3/ReqFormatGroup.aspx?pSubjectID=761&chapterName=Khoi+%26+Moi&pAction=RENAME_CHAPTER2&pGocID=761", reply.Location);
             Assert.Contains("Thầy/cô không có quyền truy cập dữ liệu này.", browser.Get("Sites3/RenameReqFormatGroup.aspx?pSubjectID=762&pGocID=761").Body);
         }
 
@@ -380,7 +381,7 @@ namespace Site.Tests
             Assert.Equal("791 Nhìn bài & nói 1", Col(tester));
             body = browser.Get("Sites3/POTestPunishment.aspx?key=" + key + "&std_id=791").Body;
             Assert.Contains("<option value = \"791\" selected=selected>", body);
-            Assert.Contains(">Nhìn bài & nói</textarea>", body);
+            Assert.Contains(">" + HttpUtility.HtmlEncode("Nhìn bài & nói") + "</textarea>", body);
 
             browser.Get("Sites3/POTestPunishment.aspx" + Follow(body, "\"btnaccept\").onclick", values: new[] { "punishment_id", "0", "punishment_reason", "x" }));
             Assert.Equal("0  0", Col(tester));
@@ -415,7 +416,7 @@ namespace Site.Tests
         public void Job25_LecturersOfTheSiteWithEditAndDeleteLinks()
         {
             site.Sql(@"insert into Lecturer values (801, 'gv801', N'Cô Hạnh', N'ThS', 'S25', 'P'), (802, 'gv802', N'Thầy Quản', N'', 'S25', 'A'),
-                (803, 'gv803', N'Cô Khác', N'TS', 'HN', 'P');");
+                (803, 'gv803', N'Cô Khác', N'TS', 'HN', 'P'), (804, 'gv''804', N'Cô Tư', N'', 'S25', 'P');");
             var browser = new Browser(site);
             browser.Session["office_site"] = "S25";
             var body = browser.Get("Sites3/adminUpdate_Lecturer.aspx").Body;
@@ -427,6 +428,7 @@ namespace Site.Tests
             Assert.DoesNotContain("gv803", body);
             Assert.Equal("adminEdit_Lecturer.aspx?lecturer_id=801", Follow(body, "EditLecturerCmd(801)"));
             Assert.Contains("DeleteLecturerCmd(801, 'gv801')", body);
+            Assert.Contains("DeleteLecturerCmd(804, 'gv\\u0027804')", body);
             Assert.Matches(@"function DeleteLecturerCmd\(id, username\) \{\s*if \(confirm\(", body);
             Assert.Equal("adminDelete_Lecturer.aspx?lecturer_id=801&lecturer_username=gv801", Follow(body, "DeleteLecturerCmd(801, 'gv801')"));
         }

@@ -53,10 +53,10 @@ namespace ASP {
                 this.Response.Write(global::Jaldelor.JaldeloriTest.licence());
                 this.Response.End();
             }
-            if ((this.Session["lecturer_id"] == "")) {
+            if ((System.Convert.ToString(this.Session["lecturer_id"]) == "")) {
                 this.Response.Redirect("sto.aspx");
             }
-            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate").Value, "/");
+            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate")?.Value ?? "1/0/1", "/");
             System.DateTime serverDate = System.DateTime.Today;
             if ((serverDate.CompareTo(new System.DateTime(int.Parse(splitDate[0]), (int.Parse(splitDate[1]) + 1), int.Parse(splitDate[2]))) != 0)) {
                 this.Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");

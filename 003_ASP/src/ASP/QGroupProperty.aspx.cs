@@ -96,7 +96,7 @@ namespace ASP {
 #line hidden
             
 #line 7 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\QGroupProperty.aspx"
-            if (Session["lecturer_id"].ToString() == "") {
+            if (Convert.ToString(Session["lecturer_id"]) == "") {
                 Response.Redirect("sto.aspx");
             }
             
@@ -110,7 +110,7 @@ namespace ASP {
 #line hidden
             
 #line 9 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\QGroupProperty.aspx"
-            string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 			if (System.DateTime.Today.CompareTo(new DateTime(Int32.Parse(clientDate[0]), Int32.Parse(clientDate[1]) + 1, Int32.Parse(clientDate[2]))) != 0) {
                 Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");
                 Response.Write("</body></html>");
@@ -138,7 +138,7 @@ namespace ASP {
 			string QGrpID = Session["qgroup_id"].ToString();
 			
 			if (Request.QueryString.Get("accept") != null && Request.QueryString.Get("accept").ToString().Length > 0) {
-	        	if (!Int32.TryParse(Request.QueryString.Get("subQuestionsOrder").ToString(), out orderValue)) {
+	        	if (!Int32.TryParse(Request.QueryString.Get("subQuestionsOrder"), out orderValue)) {
 	        		@__w.Write("Sai thuộc tính nhóm câu.");
 	        		Response.End();
 	        	}
@@ -149,6 +149,11 @@ namespace ASP {
 			string hsql = "select qgroup_PERM from QGroup where qgroup_id = " + QGrpID;
 			Jaldelor.DBCommon hcomm = new Jaldelor.DBCommon();
 			System.Data.DataTable rs = hcomm.OpenRS(hsql);
+			if (rs.Rows.Count == 0) {
+				hcomm.CloseConn();
+				Response.Write("Yêu cầu không hợp lệ.</body></html>");
+				Response.End();
+			}
             
 #line default
 #line hidden

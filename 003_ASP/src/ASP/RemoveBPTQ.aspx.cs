@@ -58,7 +58,7 @@ namespace ASP {
                         || (this.Session["lecturer_id"] == ""))) {
                 this.Response.Redirect("sto.aspx");
             }
-            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate").Value, "/");
+            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate")?.Value ?? "1/0/1", "/");
             System.DateTime serverDate = System.DateTime.Today;
             if ((serverDate.CompareTo(new System.DateTime(int.Parse(splitDate[0]), (int.Parse(splitDate[1]) + 1), int.Parse(splitDate[2]))) != 0)) {
                 this.Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");

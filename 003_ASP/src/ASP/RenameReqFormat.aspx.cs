@@ -58,10 +58,10 @@ namespace ASP {
                 this.Response.Write("</body></html>");
                 this.Response.End();
             }
-            if ((this.Session["lecturer_id"].ToString() == "")) {
+            if ((System.Convert.ToString(this.Session["lecturer_id"]) == "")) {
                 this.Response.Redirect("sto.aspx");
             }
-            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate").Value, "/");
+            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate")?.Value ?? "1/0/1", "/");
             System.DateTime serverDate = System.DateTime.Today;
             if ((serverDate.CompareTo(new System.DateTime(int.Parse(splitDate[0]), (int.Parse(splitDate[1]) + 1), int.Parse(splitDate[2]))) != 0)) {
                 this.Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
@@ -97,15 +97,17 @@ namespace ASP {
             eMsg = "";
             if (((this.Request.QueryString.Get("reject") != null) 
                         && (this.Request.QueryString.Get("reject") != ""))) {
+                cmd.CloseConn();
                 this.Response.Redirect(("ReqFormatList.aspx?pSubjectID=" + this.Request.QueryString.Get("pSubjectID")));
             }
             if (((this.Request.QueryString.Get("agree") != null) 
                         && (this.Request.QueryString.Get("agree") != ""))) {
                 if (((this.Request.QueryString.Get("chapterName") != null) 
                             && (this.Request.QueryString.Get("chapterName") != ""))) {
+                    cmd.CloseConn();
                     this.Response.Redirect(((((("ReqFormatList.aspx?pSubjectID=" 
                                     + (this.Request.QueryString.Get("pSubjectID") + "&chapterName="))
-                                    + this.Request.QueryString.Get("chapterName")) 
+                                    + System.Web.HttpUtility.UrlEncode(this.Request.QueryString.Get("chapterName"))) 
                                     + "&pAction=RENAME_CHAPTER2&pGocID=") 
                                     + this.Request.QueryString.Get("pGocID"))));
                 }
@@ -120,13 +122,19 @@ namespace ASP {
             }
             rs = cmd.OpenRS(("select * from ReqFormat where rf_id = " 
                             + this.Request.QueryString.Get("pGocID")));
+            if ((rs.Rows.Count == 0)) {
+                rs.Dispose();
+                cmd.CloseConn();
+                this.Response.Write("Yêu cầu không hợp lệ.</body></html>");
+                this.Response.End();
+            }
             __w.Write("\r\n\t<form name=\"form1\">\r\n\t\t<input type=\"hidden\" name=\"pSubjectID\" value=\"");
             __w.Write(this.Request.QueryString.Get("pSubjectID"));
             __w.Write("\"/>\r\n\t\t<input type=\"hidden\" name=\"pGocID\" value=\"");
             __w.Write(this.Request.QueryString.Get("pGocID"));
             __w.Write("\"/>\r\n\t\t<table><tr><td> <br />\r\n\t\t\tĐổi tên  phần thi\r\n\t\t\t<input type=\"text\" name" +
                     "=\"chapterName\" size=\"70\" value=\"");
-            __w.Write(rs.Rows[0]["rf_title"]);
+            __w.Write(new Owasp.Esapi.Codecs.HtmlCodec().Encode(rs.Rows[0]["rf_title"].ToString()));
             __w.Write("\" /> </td></tr></table><br/>\r\n\t<input type=\"submit\" name=\"agree\" value=\"Hoàn chỉnh cập nhật\" class=" +
                     "\"btn btn-xs btn-info\">\r\n\t</form>\r\n");
             rs.Clear();

@@ -98,7 +98,7 @@ namespace ASP {
 #line hidden
             
 #line 8 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\TQGroupList.aspx"
-            if (Session["lecturer_id"] == "") { 
+            if (Convert.ToString(Session["lecturer_id"]) == "") { 
                 Response.Redirect("sto.aspx");
             }
 
@@ -113,7 +113,7 @@ namespace ASP {
 #line hidden
             
 #line 10 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\TQGroupList.aspx"
-            string[] ClientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            string[] ClientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
  			if (System.DateTime.Today.CompareTo(new DateTime(Int32.Parse(ClientDate[0]), Int32.Parse(ClientDate[1]) + 1, Int32.Parse(ClientDate[2]))) != 0) {
                 Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");
                 Response.Write("</body></html>");
@@ -148,7 +148,7 @@ namespace ASP {
 #line 17 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\TQGroupList.aspx"
             string subjectID = Request.QueryString.Get("pSubjectID");
             string note = Request.QueryString.Get("note");
-            string allow_create_TQ = Session["create_tq"].ToString(); 
+            string allow_create_TQ = Convert.ToString(Session["create_tq"]); 
             int subj_id = 0;
             if (!Int32.TryParse(subjectID, out subj_id)) {
                 Response.Write("Yêu cầu không hợp lệ.");

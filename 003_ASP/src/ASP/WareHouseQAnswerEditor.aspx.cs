@@ -103,7 +103,7 @@ namespace ASP {
 #line hidden
             
 #line 8 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\WareHouseQAnswerEditor.aspx"
-            if (Session["lecturer_id"].ToString() == "") {
+            if (Convert.ToString(Session["lecturer_id"]) == "") {
                 Response.Redirect("sto.aspx");
             }
             
@@ -132,7 +132,7 @@ namespace ASP {
 #line hidden
             
 #line 12 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\WareHouseQAnswerEditor.aspx"
-            string[] ClientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            string[] ClientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
  			if (System.DateTime.Today.CompareTo(new DateTime(Int32.Parse(ClientDate[0]), Int32.Parse(ClientDate[1]) + 1, Int32.Parse(ClientDate[2]))) != 0) {
                 Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
                 Response.End();
@@ -317,7 +317,7 @@ namespace ASP {
             @__w.Write("\r\n\t\t\t<b>Đã cập nhật thành công đáp án  cho các câu hỏi dưới đây:</b><br />\r\n\t\t\t<textarea cols=\"70\" rows=\"8\" readonly=\"readonly\" style=\"background-color:Gray;\">");
             
 #line 134 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\WareHouseQAnswerEditor.aspx"
-            @__w.Write(successedList);
+            @__w.Write(HttpUtility.HtmlEncode(successedList));
             
 #line default
 #line hidden
@@ -345,7 +345,7 @@ namespace ASP {
             @__w.Write("\r\n\t\t\t<textarea cols=\"100\" rows=\"10\" id=\"questionlist\">");
             
 #line 138 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\WareHouseQAnswerEditor.aspx"
-            @__w.Write(failedList);
+            @__w.Write(HttpUtility.HtmlEncode(failedList));
             
 #line default
 #line hidden

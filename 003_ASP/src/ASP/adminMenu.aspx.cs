@@ -52,13 +52,13 @@ namespace ASP {
             if ((global::Jaldelor.JaldeloriTest.cfg_hasLicence != "1")) {
                 this.Response.Redirect("nolicence.aspx");
             }
-            if ((this.Session["usage_right"] == "")) {
+            if ((System.Convert.ToString(this.Session["usage_right"]) == "")) {
                 this.Response.Redirect("sto.aspx");
             }
             __w.Write("<!DOCTYPE html><html><head>");
             __w.Write(Jaldelor.JaldeloriTest.PageHeaders());
             __w.Write("</head><body>");
-            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate").Value, "/");
+            string[] splitDate = System.Text.RegularExpressions.Regex.Split(this.Request.Cookies.Get("clientDate")?.Value ?? "1/0/1", "/");
             System.DateTime serverDate = System.DateTime.Today;
             if ((serverDate.CompareTo(new System.DateTime(int.Parse(splitDate[0]), (int.Parse(splitDate[1]) + 1), int.Parse(splitDate[2]))) != 0)) {
                 this.Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
@@ -132,7 +132,7 @@ namespace ASP {
                     "àn bộ dữ liệu phòng thi đến trường.\');\">Gửi bài thi cần chấm tự luận để chấm online đế" +
                     "n trường.</a></td>\r\n\t\t\t\t  </tr>\r\n\t\t\t\t  <tr>\r\n\t\t\t\t  \t<td><img src=\"Images/button_ar" +
                     "rowdown.gif\" width=\"16\" height=\"20\"/></td>\r\n\t\t\t\t    <td style=\"padding-left:5px;\"" +
-                    "><a href=\"javascript:location.assign(\'sites3/esscoringclient/getsheetimageurl.aspx\')" +
+                    "><a href=\"javascript:location.assign(\'/sites3/esscoringclient/getsheetimageurl.aspx\')" +
                     ";\">Nhận bài thi cần chấm lại tự luận từ trường để chấm online.</a></td>\r\n\t\t\t\t  </tr>\r\n" +
                     "\t\t\t\t<tr>\t<td></td>\r\n\t\t\t\t    <td style=\"padding-left:5px;\"><a href=\"javascript:label" +
                     "Print();\">In Lable hỗ trợ gửi bài từ ĐH Mẫu </a></td>\r\n\t\t\t\t  </tr>\r\n\t\t\t</table></cen" +

@@ -92,7 +92,7 @@ namespace ASP {
 #line hidden
             
 #line 12 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            if (Session["lecturer_id"] == "") {
+            if (Convert.ToString(Session["lecturer_id"]) == "") {
                 Response.Redirect("sto.aspx");
             }
             
@@ -106,7 +106,7 @@ namespace ASP {
 #line hidden
             
 #line 14 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            if (Session["usage_right"] == "") {
+            if (Convert.ToString(Session["usage_right"]) == "") {
                 Response.Redirect("sto.aspx");
             }
             
@@ -120,7 +120,7 @@ namespace ASP {
 #line hidden
             
 #line 17 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+            string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 
             
 #line default
@@ -209,7 +209,7 @@ namespace ASP {
             @__w.Write(", \'");
             
 #line 50 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(rs0.Rows[i]["lecturer_userName"].ToString());
+            @__w.Write(encoder.Encode(HttpUtility.JavaScriptStringEncode(rs0.Rows[i]["lecturer_userName"].ToString())));
             
 #line default
 #line hidden

@@ -52,7 +52,7 @@ namespace ASP {
 					"t=UTF-8\" />\r\n</head>\r\n<body>");
 
     string[] cd;
-    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
     if (DateTime.Today.CompareTo(new DateTime(int.Parse(cd[0]), int.Parse(cd[1]) + 1, int.Parse(cd[2]))) != 0)
     {
         Response.Write("NgÃ\u00A0y trÃªn mÃ¡y khÃ¡ch khÃ¡c ngÃ\u00A0y trÃªn mÃ¡y chá»§.</body></html>");

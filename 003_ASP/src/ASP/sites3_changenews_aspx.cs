@@ -73,12 +73,12 @@ namespace ASP {
                 Response.Write("</body></html>");
                 Response.End();
             }
-	    if(Session["lecturer_id"]=="")
+	    if(Convert.ToString(Session["lecturer_id"])=="")
 	       Response.Redirect("sto.aspx");
-	    if(Session["usage_right"]=="")
+	    if(Convert.ToString(Session["usage_right"])=="")
 	       Response.Redirect("sto.aspx");
 	       string[] cd;
-    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"].Value, "/");
+    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
     if (DateTime.Today.CompareTo(new DateTime(int.Parse(cd[0]), int.Parse(cd[1]) + 1, int.Parse(cd[2]))) != 0)
     {
         Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
