@@ -57,6 +57,7 @@ namespace Site.Tests
             Assert.Equal("<p>Câu hỏi</p>", JaldeloriTest.StringSanitize("<!-- note --><p>Câu hỏi</p><br>&nbsp; "));
             Assert.Equal("-", JaldeloriTest.StringSanitize("<p>&nbsp;-</p>"));
             Assert.Equal("{a}", JaldeloriTest.StringSanitize("<b>{A}</b>"));
+            Assert.Equal("<p>&nbsp;</p>", JaldeloriTest.StringSanitize("<p>&nbsp;</p>"));
             Assert.Equal("a b", JaldeloriTest.stdString("  a   b "));
             Assert.Equal("O''Neil", JaldeloriTest.DB_SafeInput("O'Neil"));
             Assert.Equal("", JaldeloriTest.DB_SafeInput(null));
