@@ -1,7 +1,7 @@
 namespace __ASP {
-    internal class FastObjectFactory_app_web_wwhlxfqx {
+    internal class FastObjectFactory_app_web_testmonitor {
         
-        private FastObjectFactory_app_web_wwhlxfqx() {
+        private FastObjectFactory_app_web_testmonitor() {
         }
         
         /// <summary>
