@@ -113,10 +113,10 @@ if (Convert.ToString(Session["usage_right"]) == "") {
     Response.Redirect("sto.aspx");
 }
 
-string[] session_language =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+string[] clientDate =  Regex.Split(HttpContext.Current.Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 DateTime current_date = DateTime.Today;
-DateTime session_date =  new DateTime(int.Parse(session_language[0]),(int.Parse(session_language[1])+1),int.Parse(session_language[2]));
-if (current_date.CompareTo(session_date) != 0) {
+DateTime clientDay =  new DateTime(int.Parse(clientDate[0]),(int.Parse(clientDate[1])+1),int.Parse(clientDate[2]));
+if (current_date.CompareTo(clientDay) != 0) {
     Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
     Response.End();
 }

@@ -73,11 +73,11 @@ if (Jaldelor.JaldeloriTest.cfg_hasLicence != "1") {
              if(Convert.ToString(Session["usage_right"])=="") { Response.Redirect("sto.aspx"); } 
             
       
-string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-DateTime ddd = new DateTime(int.Parse(tDate[0]), int.Parse(tDate[1]) + 1, int.Parse(tDate[2])); DateTime now = System.DateTime.Today; 
+string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+DateTime clientDay = new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1]) + 1, int.Parse(clientDate[2])); DateTime now = System.DateTime.Today; 
 
             
- if (now.CompareTo(ddd) != 0) { Response.Write("Ngày trên máy khách khác ngày trên máy chủ."); Response.Write("</body></html>"); Response.End(); } 
+ if (now.CompareTo(clientDay) != 0) { Response.Write("Ngày trên máy khách khác ngày trên máy chủ."); Response.Write("</body></html>"); Response.End(); } 
             
       
 int iTmp;

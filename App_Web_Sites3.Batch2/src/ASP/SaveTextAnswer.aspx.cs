@@ -70,11 +70,11 @@ if (Jaldelor.JaldeloriTest.cfg_hasLicence != "1" || Jaldelor.JaldeloriTest.cfg_t
              if(Convert.ToString(Session["std_id"])=="") { Response.Redirect("sto.aspx"); } 
             
       
-string[] tDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+string[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
 int iTmp;
 Jaldelor.DBCommon db;
 DataTable rs;
-DateTime ddd = System.DateTime.Today; if (ddd.CompareTo(new DateTime(int.Parse(tDate[0]), int.Parse(tDate[1]) + 1, int.Parse(tDate[2]))) != 0) {
+DateTime today = System.DateTime.Today; if (today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1]) + 1, int.Parse(clientDate[2]))) != 0) {
 	Response.Write("Ngày trên máy khách khác ngày trên máy chủ."); Response.End();
 }
 if (Request.QueryString.Get("pbt_id") == null || Request.QueryString.Get("question_sn") == null || Request.QueryString.Get("question_id") == null || Request.QueryString.Get("tq_id") == null || Request.QueryString.Get("pb_TQID") == null) {

@@ -77,8 +77,8 @@ namespace ASP {
 			if(Convert.ToString(Session["lecturer_id"]) == "") {
 				Response.Redirect("sto.aspx");
 			}
-            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
+            String[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1])+1, int.Parse(clientDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
 					    Response.End();
 				}
@@ -514,8 +514,8 @@ namespace ASP {
 			if(Convert.ToString(Session["lecturer_id"]) == "") {
 				Response.Redirect("sto.aspx");
 			}
-            String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
+            String[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1])+1, int.Parse(clientDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");
 					    Response.End();
 				}
@@ -621,8 +621,8 @@ namespace ASP {
 				Response.Redirect("sto.aspx");
 			}
 			
-			String[] ctrDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(ctrDate[0]), int.Parse(ctrDate[1])+1, int.Parse(ctrDate[2]))) != 0 ) {
+			String[] clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+			if(System.DateTime.Today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1])+1, int.Parse(clientDate[2]))) != 0 ) {
 					    Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
 					    Response.End();
 				}

@@ -82,9 +82,9 @@ namespace ASP {
     if (Convert.ToString(Session["usage_right"]) == "")
         Response.Redirect("sto.aspx");
 
-    string[] cd;
-    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-    if (DateTime.Today.CompareTo(new DateTime(int.Parse(cd[0]), int.Parse(cd[1]) + 1, int.Parse(cd[2]))) != 0)
+    string[] clientDate;
+    clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+    if (DateTime.Today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1]) + 1, int.Parse(clientDate[2]))) != 0)
     {
         Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
         Response.End();

@@ -51,9 +51,9 @@ namespace ASP {
 			@__w.Write("\r\n<html><head>\r\n  <meta http-equiv=\"content-type\" content=\"text/html;charse" +
 					"t=UTF-8\" />\r\n</head>\r\n<body>");
 
-    string[] cd;
-    cd = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
-    if (DateTime.Today.CompareTo(new DateTime(int.Parse(cd[0]), int.Parse(cd[1]) + 1, int.Parse(cd[2]))) != 0)
+    string[] clientDate;
+    clientDate = System.Text.RegularExpressions.Regex.Split(Request.Cookies["clientDate"]?.Value ?? "1/0/1", "/");
+    if (DateTime.Today.CompareTo(new DateTime(int.Parse(clientDate[0]), int.Parse(clientDate[1]) + 1, int.Parse(clientDate[2]))) != 0)
     {
         Response.Write("NgÃ\u00A0y trÃªn mÃ¡y khÃ¡ch khÃ¡c ngÃ\u00A0y trÃªn mÃ¡y chá»§.</body></html>");
         Response.End();
