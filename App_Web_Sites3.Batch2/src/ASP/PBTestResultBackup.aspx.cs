@@ -114,10 +114,10 @@ if (current_date.CompareTo(clientDay) != 0) {
     Response.Write("Ngày trên máy khách khác ngày trên máy chủ.");
     Response.End();
 }
-int i;
+int number;
 // pbt_id must parse as an int. It is only re-read as a string afterwards and goes straight into
 // the query and the file name.
-if (Request.QueryString.Get("pbt_id") ==null || !int.TryParse(Request.QueryString.Get("pbt_id"), out i)) {
+if (Request.QueryString.Get("pbt_id") ==null || !int.TryParse(Request.QueryString.Get("pbt_id"), out number)) {
     Response.Write("Yêu cầu không hợp lệ.");
     Response.End();
 }

@@ -86,8 +86,8 @@ if(Request.QueryString.Get("p")==null || !int.TryParse(Request.QueryString.Get("
 }
 
 string bMess = "";
-string s_pSubjectID = Request.QueryString.Get("p");
-string s_pbsID = Request.QueryString.Get("r");
+string s_pbtID = Request.QueryString.Get("p");
+string s_roomSN = Request.QueryString.Get("r");
 if(Request.QueryString.Get("k")!=null) {
 	string sValue = Request.QueryString.Get("k");
 	int iPos;
@@ -98,32 +98,32 @@ if(Request.QueryString.Get("k")!=null) {
 	}
 	if(iPos==sValue.Length && sValue.Length>16 ) {
 		Jaldelor.DBCommon db0 = new Jaldelor.DBCommon();
-		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pSubjectID + " and room_sn = " + s_pbsID);
+		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		if(rs.Rows.Count>0) {
-			db0.DoSQL("update TestRoomSettings set room_secretKey = '" + sValue + "' where pbt_id = " + s_pSubjectID + " and room_sn = " + s_pbsID);
+			db0.DoSQL("update TestRoomSettings set room_secretKey = '" + sValue + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		} else {
-			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_secretKey) values(" + s_pSubjectID + "," + s_pbsID + ",'" + sValue + "')");
+			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_secretKey) values(" + s_pbtID + "," + s_roomSN + ",'" + sValue + "')");
 		}
 		rs.Clear();
 		rs.Dispose();
 		db0.CloseConn();
-		bMess = "Đã lưu mã giám sát phòng thi số " + s_pbsID;
+		bMess = "Đã lưu mã giám sát phòng thi số " + s_roomSN;
 	}
 }
 
 if(Request.QueryString.Get("m")=="1" || Request.QueryString.Get("m")=="2") {
 	if(Request.QueryString.Get("v")!=null) {
 		Jaldelor.DBCommon db0 = new Jaldelor.DBCommon();
-		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pSubjectID + " and room_sn = " + s_pbsID);
+		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		if(rs.Rows.Count>0) {
-			db0.DoSQL("update TestRoomSettings set room_monitor" + Request.QueryString.Get("m") + " = N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "' where pbt_id = " + s_pSubjectID + " and room_sn = " + s_pbsID);
+			db0.DoSQL("update TestRoomSettings set room_monitor" + Request.QueryString.Get("m") + " = N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		} else {
-			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_monitor" + Request.QueryString.Get("m") + ") values(" + s_pSubjectID + "," + s_pbsID + ",N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "')");
+			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_monitor" + Request.QueryString.Get("m") + ") values(" + s_pbtID + "," + s_roomSN + ",N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "')");
 		}
 		rs.Clear();
 		rs.Dispose();
 		db0.CloseConn();
-		bMess = "Đã lưu tên CBCT " + Request.QueryString.Get("m") + " của phòng thi số " + s_pbsID;
+		bMess = "Đã lưu tên CBCT " + Request.QueryString.Get("m") + " của phòng thi số " + s_roomSN;
 	}
 }
 

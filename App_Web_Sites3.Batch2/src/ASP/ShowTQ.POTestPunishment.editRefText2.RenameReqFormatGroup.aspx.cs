@@ -83,9 +83,9 @@ namespace ASP {
 					    Response.End();
 				}
 
-			int pSubjectID;
+			int intNum;
 			if(Request.QueryString.Get("tqg_id") == null || Request.QueryString.Get("pSubjectID") == null || 
-					!int.TryParse(Request.QueryString.Get("tqg_id"), out pSubjectID) || !int.TryParse(Request.QueryString.Get("pSubjectID"), out pSubjectID)) {
+					!int.TryParse(Request.QueryString.Get("tqg_id"), out intNum) || !int.TryParse(Request.QueryString.Get("pSubjectID"), out intNum)) {
 				Response.Write("Yêu cầu không hợp lệ.");
 				Response.Write("</body></html>");
 				Response.End();
@@ -627,9 +627,9 @@ namespace ASP {
 					    Response.End();
 				}
 			
-			int pSubjectID =0;
-			if(!int.TryParse(Request.QueryString.Get("pSubjectID"), out pSubjectID) ||
-					!int.TryParse(Request.QueryString.Get("pGocID"), out pSubjectID)) {
+			int intNum = 0;
+			if(!int.TryParse(Request.QueryString.Get("pSubjectID"), out intNum) ||
+					!int.TryParse(Request.QueryString.Get("pGocID"), out intNum)) {
 			    Response.Write("Yêu cầu không hợp lệ.</body></html>");
 				Response.End();
 			}

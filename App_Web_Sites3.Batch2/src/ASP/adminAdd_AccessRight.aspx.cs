@@ -113,10 +113,10 @@ if (current_date.CompareTo(clientDay) != 0) {
     Response.Write("Ngày trên máy khách khác ngày trên máy chủ.</body></html>");
     Response.End();
 }
-int i;
+int number;
 
 // jubj_id must parse as an int. The page later writes it unencoded into the script and the link.
-if (Request.QueryString.Get("jubj_id") ==null || !int.TryParse(Request.QueryString.Get("jubj_id"), out i)) {
+if (Request.QueryString.Get("jubj_id") ==null || !int.TryParse(Request.QueryString.Get("jubj_id"), out number)) {
     Response.Write("Yêu cầu không hợp lệ.");
     Response.Write("</body></html>");
     Response.End();
