@@ -268,22 +268,18 @@ namespace Jaldelor
 
         public static string ExposePass(string userPassword)
         {
-            string pass = userPassword;
-            string result;
-            result = DoDecode(pass);
-            return result;
+            return DoDecode(userPassword);
         }
 
         public static string DoDecode(string cText)
         {
-            string pass = cText;
-            int len = pass.Length;
+            int len = cText.Length;
             string decodedText = "";
             for(int i=1; i<len; i++)
             {
                 if(i%2==1)
                 {
-                    decodedText += pass.Substring(i,1);
+                    decodedText += cText.Substring(i,1);
                 }
             }
             len = decodedText.Length/2;
@@ -562,7 +558,7 @@ namespace Jaldelor
                     b = n % 1000;
                     n = n / 1000;
                     if (n>0) result = wordASmallNumber(b, false, "triệu") + result;
-                    else result = wordASmallNumber(b, true, "triệu") + result; ;
+                    else result = wordASmallNumber(b, true, "triệu") + result;
                 }
                 if (n > 0)
                 {

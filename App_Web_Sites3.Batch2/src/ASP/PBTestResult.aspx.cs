@@ -35,7 +35,7 @@ protected global::Jaldelor.Global ApplicationInstance {
 protected  global::System.Web.Profile.DefaultProfile Profile
                 {
         get       {
-            return (global::System.Web.Profile.DefaultProfile)((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
+            return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
         }
     }
 
@@ -204,7 +204,7 @@ for (int n = 0; n < myRS.Rows.Count; n++) {
         no_of_student_in_room = 0;
         noStudentTested = 0;
 
-Response.Write("Phòng thi số: " + old_room_id.ToString());
+Response.Write("Phòng thi số: " + old_room_id);
 this.WriteUTF8ResourceString(__w, 75219, 454, false);
 
      if (subj_catRule!="") {

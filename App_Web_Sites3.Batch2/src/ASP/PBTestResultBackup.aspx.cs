@@ -35,7 +35,7 @@ protected global::Jaldelor.Global ApplicationInstance {
 protected  global::System.Web.Profile.DefaultProfile Profile
                 {
         get       {
-            return (global::System.Web.Profile.DefaultProfile)((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
+            return ((global::System.Web.Profile.DefaultProfile)(this.Context.Profile));
         }
     }
 

@@ -340,9 +340,8 @@ namespace ASP {
 			String stdID = Request.QueryString.Get("std_id");
 			
 			Jaldelor.DBCommon db = new Jaldelor.DBCommon();
-			Jaldelor.DBCommon rt = db;
 			
-			System.Data.DataTable rs = rt.OpenRS("select * from TestRoomSettings where pbt_id = " + strpbtID + " and room_sn = " + sn + " and room_secretKey = '" + key + "'");
+			System.Data.DataTable rs = db.OpenRS("select * from TestRoomSettings where pbt_id = " + strpbtID + " and room_sn = " + sn + " and room_secretKey = '" + key + "'");
 			if(rs.Rows.Count == 0) {
 				Response.Write("Mã giám sát không hợp lệ.");
 				Response.Write("</body></html>");
@@ -368,9 +367,7 @@ namespace ASP {
 					punishment.Dispose();
 				}
 				
-				Jaldelor.DBCommon dbt = db;
-				
-				dbt.DoSQL("update PBT_Tester set punishment_id = " + punishmentID + 
+				db.DoSQL("update PBT_Tester set punishment_id = " + punishmentID + 
 				  ", punishment_reason = N'" + (Request.QueryString.Get("punishment_id") == "0"? "" : Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("punishment_reason"))) +
 				  "', forbidden = " + isForbidden + " where pbt_id = " + strpbtID + " and std_id = " + stdID);
 				

@@ -2,7 +2,7 @@ namespace ASP {
     [global::System.Runtime.CompilerServices.CompilerGlobalScopeAttribute()]
     public class testmonitor_keypromt_aspx : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState, System.Web.IHttpHandler {
         
-        private static bool @__intialized;
+        private static bool @__initialized;
         
         private static object @__stringResource;
         
@@ -14,12 +14,12 @@ namespace ASP {
             this.AppRelativeVirtualPath = "~/testmonitor/keypromt.aspx";
             // The string resource and file dependencies are shared by every instance, so they are
             // loaded only by the first constructor call.
-            if ((global::ASP.testmonitor_keypromt_aspx.@__intialized == false)) {
+            if ((global::ASP.testmonitor_keypromt_aspx.@__initialized == false)) {
                 global::ASP.testmonitor_keypromt_aspx.@__stringResource = this.ReadStringResource();
                 dependencies = new string[1];
                 dependencies[0] = "~/testmonitor/keypromt.aspx";
                 global::ASP.testmonitor_keypromt_aspx.@__fileDependencies = this.GetWrappedFileDependencies(dependencies);
-                global::ASP.testmonitor_keypromt_aspx.@__intialized = true;
+                global::ASP.testmonitor_keypromt_aspx.@__initialized = true;
             }
             // Each request gets a script timeout of 30000000 seconds.
             this.Server.ScriptTimeout = 30000000;
