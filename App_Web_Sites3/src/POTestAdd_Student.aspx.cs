@@ -72,9 +72,7 @@ public partial class sites3_potestadd_student_aspx : System.Web.UI.Page
         string classId = Request.QueryString.Get("class_id");
         string subjectId = Request.QueryString.Get("subj_id");
         string pbtId = Request.QueryString.Get("pbt_id");
-        // The lookup uses "PBT_Year" while the check above uses "pbt_year". ASP.NET query-string
-        // lookups ignore case, so both read the same parameter.
-        string pbtYear = Request.QueryString.Get("PBT_Year");
+        string pbtYear = Request.QueryString.Get("pbt_year");
         string semester = Request.QueryString.Get("semester");
         string nor = Request.QueryString.Get("NOR");
         HtmlCodec codec = new HtmlCodec();
@@ -173,7 +171,7 @@ public partial class sites3_potestadd_student_aspx : System.Web.UI.Page
         writer.Write(semester);
         WriteUTF8ResourceString(writer, 37806, 1061, true);
         // After the loop, row equals the number of listed students. It is written into the page
-        // script, presumably as the checkbox count.
+        // script as the checkbox count.
         writer.Write(row);
         WriteUTF8ResourceString(writer, 38867, 829, true);
         writer.Write(pbtYear);

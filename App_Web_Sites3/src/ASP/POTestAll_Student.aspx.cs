@@ -76,12 +76,6 @@ namespace ASP {
             int cLength;
             int intNum;
             int i;
-            string pbt_id1;
-            string numOfRoom1;
-            string subjectID1;
-            string yearPbt1;
-            string semesterPbt1;
-            int intNum1;
             if ((this.Request.QueryString.Get("Option") == "Add")) {
                 pbt_id = this.Request.QueryString.Get("pbt_id");
                 numOfRoom = this.Request.QueryString.Get("NOR");
@@ -112,25 +106,25 @@ namespace ASP {
             }
             else {
                 if ((this.Request.QueryString.Get("Option") == "Delete")) {
-                    pbt_id1 = this.Request.QueryString.Get("pbt_id");
-                    numOfRoom1 = this.Request.QueryString.Get("NOR");
-                    subjectID1 = this.Request.QueryString.Get("subj_id");
-                    yearPbt1 = this.Request.QueryString.Get("pbt_year");
-                    semesterPbt1 = this.Request.QueryString.Get("semester");
-                    if (((int.TryParse(this.Request.QueryString.Get("std_id"), out intNum1) == true) 
-                                && (int.TryParse(this.Request.QueryString.Get("pbt_id"), out intNum1) == true))) {
+                    pbt_id = this.Request.QueryString.Get("pbt_id");
+                    numOfRoom = this.Request.QueryString.Get("NOR");
+                    subjectID = this.Request.QueryString.Get("subj_id");
+                    yearPbt = this.Request.QueryString.Get("pbt_year");
+                    semesterPbt = this.Request.QueryString.Get("semester");
+                    if (((int.TryParse(this.Request.QueryString.Get("std_id"), out intNum) == true) 
+                                && (int.TryParse(this.Request.QueryString.Get("pbt_id"), out intNum) == true))) {
                         cmd.DoSQL(("Delete from PBT_Tester Where std_id=" 
-                                        + (this.Request.QueryString.Get("std_id") + (" AND pbt_id=" + pbt_id1))));
-                        cmd.DoSQL(("Update PaperBasedTest set pbt_ELChanged = 1 Where pbt_id=" + pbt_id1));
+                                        + (this.Request.QueryString.Get("std_id") + (" AND pbt_id=" + pbt_id))));
+                        cmd.DoSQL(("Update PaperBasedTest set pbt_ELChanged = 1 Where pbt_id=" + pbt_id));
                     }
                     cmd.CloseConn();
                     this.Response.Redirect(("POTestStartDetail_Update.aspx?pbt_id=" 
-                                    + pbt_id1 + "&subj_id="
-                                    + subjectID1 
+                                    + pbt_id + "&subj_id="
+                                    + subjectID 
                                     + "&pbt_year=" 
-                                    + yearPbt1 + "&semester="
-                                    + semesterPbt1 + "&NumberOfRoom="
-                                    + numOfRoom1));
+                                    + yearPbt + "&semester="
+                                    + semesterPbt + "&NumberOfRoom="
+                                    + numOfRoom));
                 }
             }
         }
