@@ -134,8 +134,7 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
 			this.SetStringResourcePointer(global::ASP.sites3_potestall_student_aspx.@__stringResource, 0);
-            global::ASP.sites3_potestall_student_aspx @__ctrl = this;
-			this.@__BuildControlTree(@__ctrl);
+			this.@__BuildControlTree(this);
 			this.AddWrappedFileDependencies(global::ASP.sites3_potestall_student_aspx.@__fileDependencies);
         }
 		#endregion

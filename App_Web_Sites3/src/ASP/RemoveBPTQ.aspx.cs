@@ -92,8 +92,7 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
 			this.SetStringResourcePointer(global::ASP.sites3_removebptq_aspx.@__stringResource, 0);
-            global::ASP.sites3_removebptq_aspx @__ctrl = this;
-			this.@__BuildControlTree(@__ctrl);
+			this.@__BuildControlTree(this);
 			this.AddWrappedFileDependencies(global::ASP.sites3_removebptq_aspx.@__fileDependencies);
         }
 		#endregion

@@ -144,8 +144,7 @@ namespace ASP {
         protected override void FrameworkInitialize() {
             base.FrameworkInitialize();
 			this.SetStringResourcePointer(global::ASP.sites3_adminmenu_aspx.@__stringResource, 0);
-            global::ASP.sites3_adminmenu_aspx @__ctrl = this;
-			this.@__BuildControlTree(@__ctrl);
+			this.@__BuildControlTree(this);
 			this.AddWrappedFileDependencies(global::ASP.sites3_adminmenu_aspx.@__fileDependencies);
         }
 		#endregion
