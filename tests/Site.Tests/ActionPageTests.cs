@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>The jobs that have no view block (4, 6, 8, 11, 13, 14, 17, 21, 23, 28): each page's request
+    /// <summary>The action pages, which have no view block: each page's request
     /// through the site, then what the database holds and where the page sends the browser.</summary>
     [Collection("site")]
     public class ActionPageTests
@@ -21,7 +21,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job4_CandidatesAreAddedAndRemoved()
+        public void CandidatesAreAddedAndRemoved()
         {
             site.Sql("insert into PaperBasedTest(pbt_id, pbt_ELChanged) values (4001, 0)");
             var browser = new Browser(site);
@@ -38,7 +38,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job4_BadIdsAndRepeatsAddNothing()
+        public void BadIdsAndRepeatsAddNothing()
         {
             site.Sql("insert into PaperBasedTest(pbt_id, pbt_ELChanged) values (4101, 0); insert into PBT_Tester(pbt_id, std_id, orgMark) values (4101, 4111, 9)");
             var browser = new Browser(site);
@@ -53,7 +53,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job6_EachExamActionChangesItsRow()
+        public void EachExamActionChangesItsRow()
         {
             var browser = new Browser(site);
             var reply = browser.Get("Sites3/POTestAll_PBT.aspx?Option=Add&subj_id=6001&mieuta=Thi%20cu%E1%BB%91i%20k%E1%BB%B3%20'A'&pbt_year=2026&semester=2");
@@ -87,7 +87,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job6_UnknownOptionOrBadIdChangesNothing()
+        public void UnknownOptionOrBadIdChangesNothing()
         {
             site.Sql("insert into PaperBasedTest(pbt_id, pbt_description, pbt_locked, pbt_free, pbt_year) values (6101, N'giữ', 0, 0, 2026); insert into PBT_Tester(pbt_id, std_id) values (6101, 6111)");
             string before = string.Join("|", site.Rows("select * from PaperBasedTest where pbt_id = 6101").Single().Values);
@@ -101,7 +101,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job8_LocksOneQuestionOrTheCurrentGroup()
+        public void LocksOneQuestionOrTheCurrentGroup()
         {
             site.Sql("insert into QGroup(qgroup_id, qgroup_locked) values (8010, 0); insert into QGroup(qgroup_id, qgroup_locked) values (8020, 0);"
                 + "insert into Question(question_id, qgroup_id, question_locked) values (8001, 8010, 0); insert into Question(question_id, qgroup_id, question_locked) values (8002, 8010, 0);"
@@ -119,7 +119,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job8_NoGroupOrBadQuestionIdChangesNothing()
+        public void NoGroupOrBadQuestionIdChangesNothing()
         {
             site.Sql("insert into QGroup(qgroup_id, qgroup_locked) values (8110, 0); insert into Question(question_id, qgroup_id, question_locked) values (8101, 8110, 0)");
             var browser = new Browser(site);
@@ -131,7 +131,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job11_RenamesTheTestGroup()
+        public void RenamesTheTestGroup()
         {
             site.Sql("insert into TestQuestionGroup(tqg_id, tqg_title) values (1101, N'cũ'); insert into TestQuestionGroup(tqg_id, tqg_title) values (1102, N'khác')");
             var browser = new Browser(site);
@@ -144,7 +144,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job13_RemovesAPrintedTestWithItsRows()
+        public void RemovesAPrintedTestWithItsRows()
         {
             foreach (int id in new[] { 1310, 1311 })
                 site.Sql("insert into PB_TQ(pb_TQID, tq_id) values (" + id + ", 1300); insert into PB_TQ_Question(pb_TQID) values (" + id + "); insert into PB_TQ_Question(pb_TQID) values (" + id + "); insert into PB_TQ_QGroup(pb_TQID) values (" + id + ")");
@@ -159,7 +159,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job14_RenameReqFormatAgreesOrRejects()
+        public void RenameReqFormatAgreesOrRejects()
         {
             site.Sql("insert into AccessRight(subj_id, lecturer_id, update_question_format) values (1401, 1, 1); insert into ReqFormat(rf_id, rf_title) values (1410, N'Trắc nghiệm \"<b>1</b>\"')");
             var browser = new Browser(site);
@@ -170,7 +170,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job14_RenameReqFormatRefusesWithoutTheRightOrAName()
+        public void RenameReqFormatRefusesWithoutTheRightOrAName()
         {
             site.Sql("insert into AccessRight(subj_id, lecturer_id, update_question_format) values (1402, 1, 0); insert into ReqFormat(rf_id, rf_title) values (1420, N'Tự luận')");
             var browser = new Browser(site);
@@ -186,7 +186,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job17_BackupWritesAnUpdatePerCandidate()
+        public void BackupWritesAnUpdatePerCandidate()
         {
             site.Sql("insert into PBT_Tester(pbt_id, std_id, pb_TQID, answerOfTester, orgMark, maxMark, time_left, forbidden, n_login, client_ip) values (1701, 1711, 1720, 'ABCD', 7.5, 10, 0, 0, 2, '10.0.0.5');"
                 + "insert into PBT_Tester(pbt_id, std_id, punishment_reason) values (1701, 1712, N'Nói ''to'''); insert into PBT_Tester(pbt_id, std_id, orgMark) values (1702, 1711, 1)");
@@ -200,7 +200,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job21_SavesThenUpdatesTheEssayAnswer()
+        public void SavesThenUpdatesTheEssayAnswer()
         {
             var browser = new Browser(site);
             browser.Session["std_id"] = "2150";
@@ -220,7 +220,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job23_AddsThenUpdatesNewsWithHtml()
+        public void AddsThenUpdatesNewsWithHtml()
         {
             var browser = new Browser(site);
             AssertRedirect(browser.Post("Sites3/changeNews.aspx", "news_id", "0", "news_title", "Lịch thi 'mới'", "news_content", "<p>Thi <b>ngày</b> 5</p>"), "editNews2.aspx?needref=1");
@@ -238,7 +238,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job28_GrantsTheChosenLecturersAccess()
+        public void GrantsTheChosenLecturersAccess()
         {
             site.Sql("insert into AccessRight(subj_id, lecturer_id) values (2801, 4)");
             var browser = new Browser(site);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Job 32 (DBCommon's calls) and job 31's database calls, run inside the site on the SQL Server stand-in.</summary>
+    /// <summary>DBCommon's calls and JaldeloriTest's database calls, run inside the site on the SQL Server stand-in.</summary>
     [Collection("site")]
     public class DatabaseTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Job 31: JaldeloriTest's rules that need no database.</summary>
+    /// <summary>JaldeloriTest's rules that need no database.</summary>
     public class RuleTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Job 1: the site starts, the licence check stays in force, and the missing sign-in sends to sto.aspx.</summary>
+    /// <summary>The site starts, the licence check stays in force, and the missing sign-in sends to sto.aspx.</summary>
     [Collection("site")]
     public class StartTests
     {
@@ -56,7 +56,7 @@ namespace Site.Tests
         }
     }
 
-    /// <summary>Jobs 2, 3 and 24: the template menus and the admin menu, with the checks every page makes.</summary>
+    /// <summary>The template menus and the admin menu, with the checks every page makes.</summary>
     [Collection("site")]
     public class MenuTests
     {

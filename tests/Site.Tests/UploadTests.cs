@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Site.Tests
 {
-    /// <summary>Jobs 29 and 30: the folder page makes the upload folder; the upload page and Upload.axd save files into it.</summary>
+    /// <summary>The folder page makes the upload folder; the upload page and Upload.axd save files into it.</summary>
     [Collection("site")]
     public class UploadTests
     {

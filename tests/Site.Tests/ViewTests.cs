@@ -8,7 +8,7 @@ using Xunit;
 namespace Site.Tests
 {
     /// <summary>
-    /// The jobs that the string-resource blocks complete: each test sends a rendered page's forms, fields and
+    /// The pages that the string-resource blocks complete: each test sends a rendered page's forms, fields and
     /// script links on as a browser would, then checks the database or the page reached.
     /// </summary>
     [Collection("site")]
@@ -103,7 +103,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job05_AddCandidatesListsTheSiteGroupsAndNewStudentsAndTheFormAddsThem()
+        public void AddCandidatesListsTheSiteGroupsAndNewStudentsAndTheFormAddsThem()
         {
             site.Sql(@"insert into Class values (701, N'Nhóm 701', 0, 'HN'), (702, N'Nhóm 702', 1, 'HN'), (703, N'Nhóm 703', 0, 'HCM'), (704, N'Nhóm 704', null, 'HN');
                 insert into Student values (701, 'sv701<b>', N'An', N'Lê', '', 1, '', 701), (702, 'sv702', N'Bình', N'Phạm', '', 0, '', 701),
@@ -142,7 +142,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job07_GroupPropertyShowsAndSetsWhetherTheGroupMayBeShuffled()
+        public void GroupPropertyShowsAndSetsWhetherTheGroupMayBeShuffled()
         {
             site.Sql("insert into QGroup (qgroup_id, qgroup_PERM) values (711, 1)");
             var browser = new Browser(site);
@@ -168,7 +168,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job09_AnswerKeysSwapTheOptionColumnsStoreEssaysAndListFailures()
+        public void AnswerKeysSwapTheOptionColumnsStoreEssaysAndListFailures()
         {
             site.Sql(@"insert into WareHouse values (721, N'Kho 721');
                 insert into Question values (721, null, 721, 'Q721', 'QT_ONEFOURTH', 0, 'sa', 'm1', 'm2', 'm3'),
@@ -219,7 +219,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job10_TestGroupListWithAndWithoutCreateRightsAndItsNotes()
+        public void TestGroupListWithAndWithoutCreateRightsAndItsNotes()
         {
             site.Sql(@"insert into TQTemplate values (731, N'Mẫu 731');
                 insert into TestQuestionGroup values (731, N'Bộ 731', 731, 1, 731), (732, N'Bộ 732', 731, 2, 731);");
@@ -248,7 +248,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job12_PrintedTestsOfAGroupWithTheirLinksAndNotes()
+        public void PrintedTestsOfAGroupWithTheirLinksAndNotes()
         {
             site.Sql(@"insert into TestQuestionGroup values (751, N'Bộ 751', null, 1, 751);
                 insert into TestQuestion values (751, 751); insert into PB_TQ values (752, 751), (753, 751);");
@@ -276,7 +276,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job15_RenameFormatGroupShowsTheTitleRefusesAnEmptyNameAndSendsTheNewOne()
+        public void RenameFormatGroupShowsTheTitleRefusesAnEmptyNameAndSendsTheNewOne()
         {
             site.Sql("insert into AccessRight values (761, 1, 1), (762, 1, 0); insert into ReqFormatGroup values (761, N'Khối \"761\"');");
             var browser = new Browser(site);
@@ -310,7 +310,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job16_ResultsByRoomWithPenaltiesConversionAndCategories()
+        public void ResultsByRoomWithPenaltiesConversionAndCategories()
         {
             site.Sql(@"insert into Subject values (771, N'Môn 771', '', ''), (772, N'Môn 772', '0:9.9:c;10:t:c;', '0:4.9:Yếu;5:t:Đạt;');
                 insert into Punishment values (771, N'Trừ 20%', 0, 0, 20), (772, N'Trừ 2 điểm', 0, 1, 2);
@@ -341,7 +341,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job18_RoomSettingsSaveAKeyAndMonitorNamesInsertingThenUpdating()
+        public void RoomSettingsSaveAKeyAndMonitorNamesInsertingThenUpdating()
         {
             var browser = new Browser(site);
             var body = browser.Get("Sites3/POTestRoomSettingsUpdate.aspx?p=781&r=1&k=78100000112345678901").Body;
@@ -358,7 +358,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job19_AMonitorRecordsAPunishmentWithTheRightKeyOnly()
+        public void AMonitorRecordsAPunishmentWithTheRightKeyOnly()
         {
             const string key = "7910000011234567890";
             site.Sql(@"insert into TestRoomSettings values (791, 1, '" + key + @"', null, null);
@@ -388,7 +388,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job20_KeyPromptSendsTheKeyToTheMonitorPage()
+        public void KeyPromptSendsTheKeyToTheMonitorPage()
         {
             var body = new Browser(site).Get("testmonitor/keypromt.aspx").Body;
             Whole(body);
@@ -400,7 +400,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job22_EditRefTextTellsTheParentListToRefresh()
+        public void EditRefTextTellsTheParentListToRefresh()
         {
             var browser = new Browser(site);
             var body = browser.Get("Sites3/editRefText2.aspx?needref=1&maxid=42").Body;
@@ -413,7 +413,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job25_LecturersOfTheSiteWithEditAndDeleteLinks()
+        public void LecturersOfTheSiteWithEditAndDeleteLinks()
         {
             site.Sql(@"insert into Lecturer values (801, 'gv801', N'Cô Hạnh', N'ThS', 'S25', 'P'), (802, 'gv802', N'Thầy Quản', N'', 'S25', 'A'),
                 (803, 'gv803', N'Cô Khác', N'TS', 'HN', 'P'), (804, 'gv''804', N'Cô Tư', N'', 'S25', 'P');");
@@ -434,7 +434,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job26_AddSubjectFormHasTheSubjectFields()
+        public void AddSubjectFormHasTheSubjectFields()
         {
             var body = new Browser(site).Get("Sites3/adminAdd_Subject.aspx").Body;
             Whole(body);
@@ -446,7 +446,7 @@ namespace Site.Tests
         }
 
         [Fact]
-        public void Job27_AccessRightListsLecturersWithoutAccessAndItsSubmitGrantsIt()
+        public void AccessRightListsLecturersWithoutAccessAndItsSubmitGrantsIt()
         {
             site.Sql(@"insert into Subject values (811, N'Môn 811', '', '');
                 insert into Lecturer values (811, 'gv811', N'Cô A', '', 'S27', 'P'), (812, 'gv812', N'Thầy B', '', 'S27', 'P'),
