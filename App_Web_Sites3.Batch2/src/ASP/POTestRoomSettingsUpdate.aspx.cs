@@ -97,32 +97,32 @@ if(Request.QueryString.Get("k")!=null) {
 		}
 	}
 	if(iPos==sValue.Length && sValue.Length>16 ) {
-		Jaldelor.DBCommon db0 = new Jaldelor.DBCommon();
-		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
+		Jaldelor.DBCommon db = new Jaldelor.DBCommon();
+		DataTable rs = db.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		if(rs.Rows.Count>0) {
-			db0.DoSQL("update TestRoomSettings set room_secretKey = '" + sValue + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
+			db.DoSQL("update TestRoomSettings set room_secretKey = '" + sValue + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		} else {
-			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_secretKey) values(" + s_pbtID + "," + s_roomSN + ",'" + sValue + "')");
+			db.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_secretKey) values(" + s_pbtID + "," + s_roomSN + ",'" + sValue + "')");
 		}
 		rs.Clear();
 		rs.Dispose();
-		db0.CloseConn();
+		db.CloseConn();
 		bMess = "Đã lưu mã giám sát phòng thi số " + s_roomSN;
 	}
 }
 
 if(Request.QueryString.Get("m")=="1" || Request.QueryString.Get("m")=="2") {
 	if(Request.QueryString.Get("v")!=null) {
-		Jaldelor.DBCommon db0 = new Jaldelor.DBCommon();
-		DataTable rs = db0.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
+		Jaldelor.DBCommon db = new Jaldelor.DBCommon();
+		DataTable rs = db.OpenRS("select pbt_id from TestRoomSettings where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		if(rs.Rows.Count>0) {
-			db0.DoSQL("update TestRoomSettings set room_monitor" + Request.QueryString.Get("m") + " = N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
+			db.DoSQL("update TestRoomSettings set room_monitor" + Request.QueryString.Get("m") + " = N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "' where pbt_id = " + s_pbtID + " and room_sn = " + s_roomSN);
 		} else {
-			db0.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_monitor" + Request.QueryString.Get("m") + ") values(" + s_pbtID + "," + s_roomSN + ",N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "')");
+			db.DoSQL("insert into TestRoomSettings(pbt_id, room_sn, room_monitor" + Request.QueryString.Get("m") + ") values(" + s_pbtID + "," + s_roomSN + ",N'" + Jaldelor.JaldeloriTest.DB_SafeInput(Request.QueryString.Get("v")) + "')");
 		}
 		rs.Clear();
 		rs.Dispose();
-		db0.CloseConn();
+		db.CloseConn();
 		bMess = "Đã lưu tên CBCT " + Request.QueryString.Get("m") + " của phòng thi số " + s_roomSN;
 	}
 }

@@ -155,7 +155,7 @@ namespace ASP {
             
 #line 22 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
             Jaldelor.DBCommon dbcomm = new Jaldelor.DBCommon();
-            System.Data.DataTable rs0 = dbcomm.OpenRS("Select * From Lecturer where office_site = '" + Session["office_site"].ToString().Replace("'", "''") + "' and lecturer_type='P' Order By lecturer_username ASC");
+            System.Data.DataTable rs = dbcomm.OpenRS("Select * From Lecturer where office_site = '" + Session["office_site"].ToString().Replace("'", "''") + "' and lecturer_type='P' Order By lecturer_username ASC");
 
             
 #line default
@@ -163,53 +163,53 @@ namespace ASP {
             this.WriteUTF8ResourceString(@__w, 7694, 985, false);
             
 #line 43 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-             for (int i = 0; i < rs0.Rows.Count; i++) { 
+             for (int i = 0; i < rs.Rows.Count; i++) { 
             @__w.Write("\r\n\t\t\t\t<tr id=\"row");
             
 #line 44 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(rs0.Rows[i]["lecturer_id"]);
+            @__w.Write(rs.Rows[i]["lecturer_id"]);
             
 #line default
 #line hidden
             @__w.Write("\">\r\n\t\t\t\t  <td ><img src=\"Images/button_newcontact.gif\" width=\"16\" height=\"20\"></td>\r\n\t\t\t\t  <td >");
             
 #line 46 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(encoder.Encode(rs0.Rows[i]["lecturer_username"].ToString()));
+            @__w.Write(encoder.Encode(rs.Rows[i]["lecturer_username"].ToString()));
             
 #line default
 #line hidden
             @__w.Write("</td>\r\n\t\t\t\t  <td >");
             
 #line 47 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(encoder.Encode(rs0.Rows[i]["lecturer_realName"].ToString()));
+            @__w.Write(encoder.Encode(rs.Rows[i]["lecturer_realName"].ToString()));
             
 #line default
 #line hidden
             @__w.Write("</td>\r\n\t\t\t\t  <td >");
             
 #line 48 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(encoder.Encode(rs0.Rows[i]["lecturer_acadamic"].ToString()));
+            @__w.Write(encoder.Encode(rs.Rows[i]["lecturer_acadamic"].ToString()));
             
 #line default
 #line hidden
             @__w.Write("&nbsp;</td>\r\n\t\t\t\t  <td ><a href=\"javascript:EditLecturerCmd(");
             
 #line 49 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(rs0.Rows[i]["lecturer_id"]);
+            @__w.Write(rs.Rows[i]["lecturer_id"]);
             
 #line default
 #line hidden
             @__w.Write(");\">Chỉnh sửa</a></td>\r\n\t\t\t\t  <td ><a href=\"javascript:DeleteLecturerCmd(");
             
 #line 50 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(rs0.Rows[i]["lecturer_id"]);
+            @__w.Write(rs.Rows[i]["lecturer_id"]);
             
 #line default
 #line hidden
             @__w.Write(", \'");
             
 #line 50 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            @__w.Write(encoder.Encode(HttpUtility.JavaScriptStringEncode(rs0.Rows[i]["lecturer_userName"].ToString())));
+            @__w.Write(encoder.Encode(HttpUtility.JavaScriptStringEncode(rs.Rows[i]["lecturer_userName"].ToString())));
             
 #line default
 #line hidden
@@ -229,8 +229,8 @@ namespace ASP {
 #line hidden
             
 #line 54 "Q:\\obriNex\\localserver\\htdocs\\Sites3\\adminUpdate_Lecturer.aspx"
-            rs0.Clear();
-            rs0.Dispose();
+            rs.Clear();
+            rs.Dispose();
             dbcomm.CloseConn();
 
             

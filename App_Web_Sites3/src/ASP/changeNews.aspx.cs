@@ -99,17 +99,17 @@ namespace ASP {
        string news_content = Request.Form.Get("news_content");
        string news_content_sql = news_content == null ? null : news_content.Replace("'", "''");
       
-       Jaldelor.DBCommon DBCommon = new Jaldelor.DBCommon();
+       Jaldelor.DBCommon db = new Jaldelor.DBCommon();
 	   if(news_id=="0")
 	    {
-	      DBCommon.DoSQL("insert into News(news_title, news_content, news_date) values(N'"+news_title+"', N'"+news_content_sql+"', '"+DateTime.Now.ToString() + "');");
-          DBCommon.CloseConn();
+	      db.DoSQL("insert into News(news_title, news_content, news_date) values(N'"+news_title+"', N'"+news_content_sql+"', '"+DateTime.Now.ToString() + "');");
+          db.CloseConn();
           Response.Redirect("editNews2.aspx?needref=1");
 	    }
 	    else
 	    {
-	      DBCommon.DoSQL("update News set news_title=N'"+news_title+"', news_content=N'"+news_content_sql+"' where news_id='"+news_id+"';");
-          DBCommon.CloseConn();
+	      db.DoSQL("update News set news_title=N'"+news_title+"', news_content=N'"+news_content_sql+"' where news_id='"+news_id+"';");
+          db.CloseConn();
           Response.Redirect("editNews2.aspx?needref=1");
 	    }
 	    
